@@ -11,7 +11,7 @@ namespace Assets.Scripts.Pages
     using Assets.FenvilorLib.Unity3D.Timer;
     using Assets.Scripts.Pages.IdentifyVowel;
     using UnityEngine;
-    using Application = Application.Application;
+    using Application = Assets.Scripts.Application;
 
     public class IdentifyVowelPage : PageBase
     {

@@ -11,9 +11,8 @@ namespace Assets.Scripts.Pages
     using Assets.FenvilorLib.Unity3D.Pages;
     using Assets.FenvilorLib.Unity3D.Timer;
     using Assets.Scripts.Pages.MakeWords;
-    using Assets.Scripts.Rewards;
     using UnityEngine;
-    using Application = Application.Application;
+    using Application = Assets.Scripts.Application;
 
     public class LearnSoundsPage : GamePageBase
     {

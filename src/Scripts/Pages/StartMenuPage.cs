@@ -1,15 +1,7 @@
-using Assets.FenvilorLib.Unity3D.AlphabetHelper;
 using Assets.FenvilorLib.Unity3D.Application;
-using Assets.FenvilorLib.Unity3D.Configs;
-using Assets.FenvilorLib.Unity3D.HIAnimating;
-using Assets.FenvilorLib.Unity3D.HIPopup;
-using Assets.FenvilorLib.Unity3D.MediaPlayers;
-using Assets.FenvilorLib.Unity3D.Meta;
 using Assets.FenvilorLib.Unity3D.NativePlugins;
 using Assets.FenvilorLib.Unity3D.Pages;
 using Assets.FenvilorLib.Unity3D.Popup;
-using Assets.FenvilorLib.Unity3D.Popup.MessagePopups;
-using Assets.FenvilorLib.Unity3D.UIAnimating;
 using UnityEngine;
 
 namespace Assets.Scripts.Pages

@@ -1,7 +1,6 @@
 using Assets.FenvilorLib.Unity3D.Animations;
 using Assets.FenvilorLib.Unity3D.Pages;
 using Assets.FenvilorLib.Unity3D.Timer;
-using Assets.FenvilorLib.Unity3D.Utility;
 using System;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using Assets.FenvilorLib.Unity3D.Timer;
 using Assets.FenvilorLib.Unity3D.Animations;
 using Assets.FenvilorLib.Unity3D.Pages;
 using System;
-using Assets.FenvilorLib.Unity3D.Utility;
 
 namespace Assets.FenvilorLib.Unity3D.ChildLock
 {

@@ -35,7 +35,7 @@ namespace Assets.FenvilorLib.Unity3D.Popup {
         Message.transform.localPosition = new Vector3(Message.transform.localPosition.x, Screen.height);
         var popUpAnimation = new DoubleAnimation {
                                                    Duration = TimeSpan.FromSeconds(1),
-                                                   EasingFunction = new BounceEase { EasingMode = EasingFunction.EasingMode.EaseOut },
+                                                   EasingFunction = new BounceEase { EasingMode = EasingMode.EaseOut },
                                                    From = Screen.height
                                                  };
         popUpAnimation.Tick += value => {

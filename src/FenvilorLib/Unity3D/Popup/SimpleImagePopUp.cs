@@ -25,7 +25,7 @@ namespace Assets.FenvilorLib.Unity3D.Popup {
         PopUpWidget.transform.localPosition = new Vector3(PopUpWidget.transform.localPosition.x, Screen.height);
         var popUpAnimation = new DoubleAnimation {
                                                    Duration = TimeSpan.FromSeconds(1),
-                                                   EasingFunction = new BounceEase { EasingMode = EasingFunction.EasingMode.EaseOut },
+                                                   EasingFunction = new BounceEase { EasingMode = EasingMode.EaseOut },
                                                    From = Screen.height
                                                  };
         popUpAnimation.Tick += value => {

@@ -9,7 +9,6 @@
 using System;
 using Assets.FenvilorLib.Unity3D.Animations;
 using Assets.FenvilorLib.Unity3D.Animations.EasingFunction;
-using Assets.FenvilorLib.Unity3D.Localization;
 using Assets.FenvilorLib.Unity3D.Pages;
 using Assets.FenvilorLib.Unity3D.Timer;
 using Boomlagoon.JSON;

@@ -11,7 +11,6 @@ using Assets.FenvilorLib.Unity3D.MoreGames;
 using Assets.FenvilorLib.Unity3D.NativePlugins;
 using Assets.FenvilorLib.Unity3D.Pages;
 using Assets.FenvilorLib.Unity3D.Popup;
-using Assets.Scripts.Business;
 using UnityEngine;
 using Application = UnityEngine.Application;
 
@@ -93,21 +92,21 @@ namespace Assets.FenvilorLib.Unity3D.Promotions
                 Debug.Log("quit");
 //       When download is started - Quit
 //       Close everything            
-Application.Quit();
+UnityEngine.Application.Quit();
             };
             var laterButton = popUp.LaterButton.AddComponent<UIButtonSimple>();
             // Later quits without marking, so this promo remains eligible.
             laterButton.Click += (sender, args) => 
             {
                 Debug.Log("quit");
-                Application.Quit();
+                UnityEngine.Application.Quit();
             };
             var cancelButton = popUp.CancelButton.AddComponent<UIButtonSimple>();
             cancelButton.Click += (sender, args) =>
             {
 				ApplicationBase.Options.MarkPromoAsShown(promo);
                 Debug.Log("quit");
-                Application.Quit();
+                UnityEngine.Application.Quit();
             };
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Assets.FenvilorLib.Unity3D.Animations;
 using Assets.FenvilorLib.Unity3D.Timer;
-using Assets.FenvilorLib.Unity3D.XMLDeserializer;
 using UnityEngine;
 using System.Xml.Serialization;
 

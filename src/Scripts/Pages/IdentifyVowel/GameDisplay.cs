@@ -18,7 +18,7 @@ namespace Assets.Scripts.Pages.IdentifyVowel
             UpdateDisplay(false);
         }
 
-        public void UpdateDisplay(TimeSpan delay, bool withSoundEffect)
+        public void UpdateDisplay(TimeSpan delay, bool withSoundEffect = true)
         {
             Units.gameObject.SetActive(true);
             Tens.gameObject.SetActive(true);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.FenvilorLib.Unity3D;
 using Assets.FenvilorLib.Unity3D.Animations;
-using Assets.FenvilorLib.Unity3D.Resources.AudioResources;
 using Assets.FenvilorLib.Unity3D.StandardClassesExtended;
 using Assets.FenvilorLib.Unity3D.Timer;
 using Random = System.Random;

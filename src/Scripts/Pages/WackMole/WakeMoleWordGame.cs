@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Assets.FenvilorLib.Unity3D;
 using Assets.FenvilorLib.Unity3D.Animations;
-using Assets.FenvilorLib.Unity3D.MediaPlayers;
-using Assets.FenvilorLib.Unity3D.Resources.AudioResources;
 using Assets.FenvilorLib.Unity3D.StandardClassesExtended;
 using Assets.FenvilorLib.Unity3D.Timer;
 using UnityEngine;

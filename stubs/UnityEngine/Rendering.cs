@@ -1,0 +1,137 @@
+// Stand-in for the Unity engine (headless): Camera projection, Material, Shader, textures, renderers and ParticleSystem (nothing is drawn).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        public bool orthographic { get; set; }
+        public float orthographicSize { get; set; } = 5f;
+        public float fieldOfView { get; set; } = 60f;
+
+        private float HalfHeightAt(float distance)
+        {
+            return orthographic ? orthographicSize : distance * (float)Math.Tan(fieldOfView * Math.PI / 360.0);
+        }
+
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            var eye = transform.position;
+            float scale = HalfHeightAt(position.z) / (Screen.height * 0.5f);
+            return new Vector3(eye.x + (position.x - Screen.width * 0.5f) * scale,
+                eye.y + (position.y - Screen.height * 0.5f) * scale, eye.z + position.z);
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            var eye = transform.position;
+            float distance = position.z - eye.z;
+            float scale = (Screen.height * 0.5f) / HalfHeightAt(distance);
+            return new Vector3(Screen.width * 0.5f + (position.x - eye.x) * scale,
+                Screen.height * 0.5f + (position.y - eye.y) * scale, distance);
+        }
+    }
+
+    public class Shader : Object
+    {
+        private static readonly Dictionary<string, Shader> Known = new Dictionary<string, Shader>();
+
+        public static Shader Find(string name)
+        {
+            Shader shader;
+            if (!Known.TryGetValue(name, out shader) || !shader)
+            {
+                shader = new Shader { name = name };
+                Known[name] = shader;
+            }
+            return shader;
+        }
+    }
+
+    public class Material : Object
+    {
+        private readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+        }
+
+        public Shader shader { get; set; }
+
+        public Texture mainTexture
+        {
+            get { return GetTexture("_MainTex"); }
+            set { SetTexture("_MainTex", value); }
+        }
+
+        public void SetFloat(string name, float value)
+        {
+            _properties[name] = value;
+        }
+
+        public void SetTexture(string name, Texture value)
+        {
+            _properties[name] = value;
+        }
+
+        public Texture GetTexture(string name)
+        {
+            object value;
+            return _properties.TryGetValue(name, out value) ? value as Texture : null;
+        }
+    }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+        }
+    }
+
+    public class Renderer : Component
+    {
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Color color { get; set; } = Color.white;
+    }
+
+    public class MeshRenderer : Renderer
+    {
+        private Material _material;
+
+        public Material material
+        {
+            get { return _material ?? (_material = new Material(Shader.Find("Standard"))); }
+            set { _material = value; }
+        }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool enableEmission { get; set; } = true;
+
+        public void Clear(bool withChildren = true)
+        {
+            // No particles are simulated headless, so there is nothing to clear.
+        }
+    }
+
+    public enum TextAlignment
+    {
+        Left,
+        Center,
+        Right
+    }
+}
