@@ -80,6 +80,7 @@ namespace Assets.Scripts.Pages
         private void UnpauseGame()
         {
             IsGamePaused = false;
+            ApplicationBase.Current.BackNavigationByEscape = true;
 
             Time.timeScale = 1f;
 
@@ -95,6 +96,7 @@ namespace Assets.Scripts.Pages
         {
             Application.AppMediaPlayer.StopSoundEffect(BottleDrainSoundFile);
             IsGamePaused = true;
+            ApplicationBase.Current.BackNavigationByEscape = false;
 
             Time.timeScale = 0f;
 
