@@ -44,7 +44,7 @@ namespace Assets.Scripts.Pages
             _timeGame.OnFinish = () =>
             {
                 HideMoles(null);
-                After(NextGameDelaySeconds, () => Play(_wordGame));
+                After(TimeSpan.FromSeconds(NextGameDelaySeconds), () => Play(_wordGame));
             };
             _wordGame = Setup(new WakeMoleWordGame { HideMolesAfterTap = HideMoles, StartMoles = _molesTimer.Begin });
             _wordGame.OnFinish = () => ((Application)ApplicationBase.Current).ShowRewards(true);
@@ -78,7 +78,7 @@ namespace Assets.Scripts.Pages
         {
             base.OnNavigatedFrom();
             _delayTimer.Stop();
-            _molesTimer.Stop();
+            HideMoles(null);
             _game.Exit();
             Timer.StopTimer();
         }
@@ -87,17 +87,17 @@ namespace Assets.Scripts.Pages
         {
             _game = game;
             _game.Init();
-            After(StartDelaySeconds, () =>
+            After(game.StartTimeDelay, () =>
             {
                 _game.StartGame();
                 _molesTimer.Begin();
             });
         }
 
-        private void After(float seconds, Action action)
+        private void After(TimeSpan delay, Action action)
         {
             _afterDelay = action;
-            _delayTimer.Interval = TimeSpan.FromSeconds(seconds);
+            _delayTimer.Interval = delay;
             _delayTimer.Begin();
         }
 
