@@ -44,7 +44,7 @@ namespace Player
             set.Answers = new List<CubeAnswer>();
             for (var i = 0; i < 4; i++)
             {
-                var go = Go("CubeAnswer" + (i + 1), root, -750 + 500 * i, -520);
+                var go = Go("CubeAnswer" + (i + 1), root, -600 + 400 * i, -520);
                 var answer = go.AddComponent<CubeAnswer>();
                 answer.View = Widget<UITexture>(go, 300, 300, 20);
                 answer.BoxCollider = Collider(go, 300, 300);

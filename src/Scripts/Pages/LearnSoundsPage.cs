@@ -376,7 +376,6 @@ namespace Assets.Scripts.Pages
                 currentItem += "_US";
             }
 
-            _lastSoundedItem = currentItem;
             Application.AppMediaPlayer.PlaySound(currentItem);
             TimeSpan duration = Application.AppMediaPlayer.GetSoundDuration(currentItem);
             return duration;
