@@ -1,0 +1,267 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
+using Assets.FenvilorLib.Unity3D.Application;
+using Assets.FenvilorLib.Unity3D.CreditMessage;
+using Assets.FenvilorLib.Unity3D.Pages;
+using Assets.FenvilorLib.Unity3D.Popup;
+using Assets.FenvilorLib.Unity3D.PromoCode;
+using Boomlagoon.JSON;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // The start-up queue, promotions and news through the player's scene; activation, subscription and the queue's
+    // rules through a NotifyManager, as a caller would.
+    public class PopupsTests : IDisposable
+    {
+        private const string Reading = "com.example.reading", Letters = "com.example.letters", AllInOne = "com.example.allinone";
+        private readonly string _data = Directory.CreateTempSubdirectory("program-test").FullName;
+
+        public void Dispose()
+        {
+            NewsHelper.Instance.Notification = null;
+            NewsHelper.Instance.IsFetched = NewsHelper.Instance.IsShowed = false;
+            Directory.Delete(_data, true);
+        }
+
+        private static string TestData([CallerFilePath] string file = "")
+        {
+            return Path.Combine(Path.GetDirectoryName(file), "Data");
+        }
+
+        // One start of the app on the shared data folder with these installed apps (comma list): runs the commands,
+        // returns all printed.
+        private string Start(string build, string apps, params string[] commands)
+        {
+            using (var play = new Play(build, _data, apps == null ? null : apps.Split(',').ToList()))
+            {
+                return play.Output() + play.Run(commands);
+            }
+        }
+
+        private void Starts(string build, int count)
+        {
+            for (var i = 0; i < count; i++)
+            {
+                Start(build, null);
+            }
+        }
+
+        private static NotifyManager Queue(params NotifyHelperBase[] sources)
+        {
+            var queue = new NotifyManager();
+            queue.Notifies.AddRange(sources);
+            queue.Init();
+            return queue;
+        }
+
+        private static JSONObject Json(string text)
+        {
+            return JSONObject.Parse(text.Replace('\'', '"'));
+        }
+
+        // Moves the saved first launch two days back, as a user editing options.json would.
+        private void AgeFirstLaunch()
+        {
+            var path = Path.Combine(_data, "options.json");
+            var options = JsonNode.Parse(File.ReadAllText(path));
+            options["FirstLaunch"]["value"] = DateTime.Now.AddDays(-2);
+            File.WriteAllText(path, options.ToJsonString());
+        }
+
+        [Fact]
+        public void RatePromptOpensFromTheFourthStartAndYesRatesForGood()
+        {
+            for (var i = 0; i < 3; i++)
+            {
+                Assert.DoesNotContain("popup:", Start(null, null, "wait 1"));
+            }
+            var output = Start(null, null, "wait 1", "hold YesButton 3", "wait 1");
+            Assert.Contains("popup: RateUsPopUp", output);
+            Assert.Contains("device: RateThisApp", output);
+            Assert.DoesNotContain("popup:", Start(null, null, "wait 1"));
+        }
+
+        [Fact]
+        public void RatePromptLaterAsksAgainNextStartCancelStopsIt()
+        {
+            Starts(null, 3);
+            Assert.Contains("popup: RateUsPopUp", Start(null, null, "wait 1", "click LaterButton", "wait 1"));
+            Assert.Contains("popup: RateUsPopUp", Start(null, null, "wait 1", "click CancelButton", "wait 1"));
+            Assert.DoesNotContain("popup:", Start(null, null, "wait 1"));
+        }
+
+        [Fact]
+        public void CreditOfferOpensADayAfterFirstLaunchAndYesOpensTheAllInOneStorePage()
+        {
+            Assert.DoesNotContain("popup:", Start(null, Reading, "wait 1"));
+            AgeFirstLaunch();
+            var output = Start(null, Reading, "wait 1", "show Foreground", "hold YesButton 3", "wait 1");
+            Assert.Contains("popup: CreditPopUp", output);
+            Assert.Contains("Foreground: sprite 299_this", output);
+            Assert.Contains("flurry: aio_credit_promo_shown_2", output);
+            Assert.Contains("flurry: AIO_credit_popup_go_tapped", output);
+            Assert.Contains("device: ShowOtherApp " + AllInOne, output);
+        }
+
+        [Fact]
+        public void CreditOfferSpriteFollowsBuildAndAppsItStopsAfterTwoShowingsInFullAndWithTheAllInOne()
+        {
+            Start("lite", null);
+            AgeFirstLaunch();
+            Assert.Contains("sprite 599_other", Start("lite", Reading + ",com.example.numbers", "wait 1", "show Foreground", "click CancelButton"));
+            Assert.Contains("popup: CreditPopUp", Start(null, Reading, "wait 1", "click CancelButton", "wait 1"));
+            Assert.DoesNotContain("CreditPopUp", Start(null, Reading + "," + AllInOne, "wait 1"));
+            Assert.Contains("popup: CreditPopUp", Start(null, Reading, "wait 1", "click CancelButton", "wait 1"));
+            Assert.DoesNotContain("CreditPopUp", Start(null, Reading, "wait 1"));
+        }
+
+        [Fact]
+        public void LiteWithFullInstalledWarnsOkRunsTheFullVersionOtherButtonCloses()
+        {
+            var output = Start("lite", Letters, "wait 1", "show Title", "click OkButton", "click CancelButton", "wait 1", "show TextPopUp");
+            Assert.Contains("text \"Warning\"", output);
+            Assert.Contains("device: RunOtherApp " + Letters, output);
+            Assert.Contains("error: no object TextPopUp", output);
+        }
+
+        [Fact]
+        public void QueueShowsTheRequiredWarningThenOnlyTheHighestOptionalOffer()
+        {
+            Starts("lite", 3);
+            AgeFirstLaunch();
+            var output = Start("lite", Letters, "wait 1", "click CancelButton", "wait 2", "click CancelButton", "wait 2");
+            Assert.Matches("popup: TextPopUp\\s+popup: CreditPopUp\\s*$", string.Join("\n", output.Split('\n').Where(l => l.StartsWith("popup:"))));
+        }
+
+        [Fact]
+        public void EscapeAtTheStartPageOffersAPromotionAndYesOpensItsStorePage()
+        {
+            var output = Start(null, null, "wait 1", "key escape", "wait 1", "show Message", "hold YesButton 3");
+            Assert.Contains("Message: texture Promotion/reading", output);
+            Assert.Contains("device: ShowOtherApp com.example.reading.lite", output);
+            Assert.EndsWith("quit\n", output);
+        }
+
+        [Fact]
+        public void PromotionSkipsInstalledAppsLaterKeepsItCancelMarksItNoneLeftQuits()
+        {
+            var apps = Reading + "," + AllInOne + ".lite";
+            Assert.Contains("texture Promotion/numbers", Start(null, apps, "wait 1", "key escape", "wait 1", "show Message", "click LaterButton"));
+            Assert.Contains("texture Promotion/numbers", Start(null, apps, "wait 1", "key escape", "wait 1", "show Message", "click CancelButton"));
+            var output = Start(null, apps, "wait 1", "key escape", "wait 1");
+            Assert.DoesNotContain("popup:", output);
+            Assert.EndsWith("quit\n", output);
+        }
+
+        [Fact]
+        public void TextNewsShowsOnceThroughTheQueueAndOkOpensItsUrl()
+        {
+            var news = new TextNotification(Json("{'id':'n1','type':'text','data':{'title':'News','text':'New game',"
+                + "'ok_button':{'text':'Open','action':'https://example.com/news'},'cancel_button':{'text':'Close'}}}"));
+            NewsHelper.Instance.Notification = news;
+            NewsHelper.Instance.IsFetched = true;
+            var output = Start(null, null, "wait 1", "show Title", "hold OkButton 3", "wait 1");
+            Assert.Contains("text \"News\"", output);
+            Assert.Contains("flurry: Notification n1 was accepted", output);
+            Assert.Contains("url: https://example.com/news", output);
+            Assert.True(news.IsShown());
+            Assert.DoesNotContain("popup:", Start(null, null, "wait 1"));
+        }
+
+        [Fact]
+        public void ImageNewsIsFetchedFromItsUrlAndItsButtonsLogAndClose()
+        {
+            using (var play = new Play(data: _data))
+            {
+                var url = new Uri(Path.Combine(TestData(), "news.png")).AbsoluteUri;
+                var news = new ImageNotification(Json("{'id':'n2','type':'image','data':{'prefix':'promo',"
+                    + "'free_package':'com.example.numbers.lite','paid_package':'com.example.numbers','background':'" + url + "'}}"));
+                NewsHelper.Instance.Notification = news;
+                NewsHelper.Instance.FetchBackgroundImage(news, ApplicationBase.Current);
+                var queue = Queue(NewsHelper.Instance);
+                for (var i = 0; i < 500 && !NewsHelper.Instance.IsFetched; i++)
+                {
+                    System.Threading.Thread.Sleep(10);
+                    play.Run("wait 0.1");
+                }
+                queue.ShowPopUps();
+                var output = play.Run("wait 1", "show Message", "click LaterButton", "wait 1");
+                Assert.Contains("Message: texture " + url, output);
+                Assert.Contains("flurry: promo 'Remind Later' button was tapped", output);
+                news.Show(ApplicationBase.NavigationController.ActivPage());
+                output = play.Run("wait 1", "click CancelButton", "wait 1");
+                Assert.Contains("flurry: promo 'No, Thanks' button was tapped", output);
+                news.Show(ApplicationBase.NavigationController.ActivPage());
+                output = play.Run("wait 1", "hold YesButton 3", "wait 1", "show ImagePopUp");
+                Assert.Contains("device: ShowOtherApp com.example.numbers.lite", output);
+                Assert.Contains("error: no object ImagePopUp", output);
+            }
+        }
+
+        [Fact]
+        public void ActivationPromptRefusesAWrongCodeAndAnExpiredOne()
+        {
+            using (var play = new Play(data: _data))
+            {
+                var resources = Engine.ResourcesPath;
+                Engine.ResourcesPath = TestData();
+                var helper = new ActivationHelper();
+                Engine.ResourcesPath = resources;
+                Queue(helper).ShowPopUps();
+                play.Run("wait 1", "key escape", "wait 1");
+                Assert.False(ApplicationBase.Current.BackNavigationByEscape);
+                var prompt = play.Commands.Find("InputPopUp").GetComponent<InputPopUp>();
+                Assert.False(prompt.OkButton.GetComponent<BoxCollider>().enabled);
+                prompt.Input.value = "WRONG-CODE";
+                Assert.Contains("text \"Invalid activation code\"", play.Run("wait 1", "click OkButton", "wait 1", "show Title"));
+                play.Run("click OkButton", "wait 1");
+                Assert.Null(play.Commands.Find("TextPopUp"));
+                prompt.Input.value = "expired-test-code";
+                Assert.Contains("text \"Activation code has expired\"", play.Run("click OkButton", "wait 1", "show Title"));
+                Assert.False(ApplicationBase.Options.IsActivated);
+            }
+        }
+
+        [Fact]
+        public void SubscriptionCheckAsksTheDevice()
+        {
+            using (var play = new Play(data: _data))
+            {
+                Queue(new SubscriptionHelper()).ShowPopUps();
+                Assert.Contains("device: CheckSubscriptionStatus", play.Output());
+            }
+        }
+
+        // A queued source that records its show and closes when asked.
+        private class Source : NotifyHelperBase
+        {
+            public static readonly List<string> Shown = new List<string>();
+            public string Name;
+            public override void Init() { }
+            public override bool NeedShowPopUp { get { return true; } }
+            public override void UnloadResoursesIfNotShowed() { }
+            public override bool ShowPopUp() { Shown.Add(Name); return true; }
+            public void Close() { OnPopUpClosedEvent(); }
+        }
+
+        [Fact]
+        public void QueueShowsByPriorityEachAfterTheLastClosesAndOneOptionalPerSequence()
+        {
+            Source.Shown.Clear();
+            var high = new Source { Name = "high", Priority = 4 };
+            var optional = new Source { Name = "optionalA", Priority = 3, Status = NotifyStatus.Optional };
+            Queue(new Source { Name = "low", Priority = 1 }, optional, high, new Source { Name = "optionalB", Priority = 2, Status = NotifyStatus.Optional }).ShowPopUps();
+            Assert.Equal(new[] { "high" }, Source.Shown);
+            high.Close();
+            Assert.Equal(new[] { "high", "optionalA" }, Source.Shown);
+            optional.Close();
+            Assert.Equal(new[] { "high", "optionalA" }, Source.Shown);
+        }
+    }
+}
