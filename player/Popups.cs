@@ -110,7 +110,9 @@ namespace Player
             popUp.PopUpWidget = Widget<UIWidget>(widget, W * 4 / 5, H * 4 / 5, 1);
             popUp.ColoredBackground = Sprite(widget, "ColoredBackground", "popup_colored_background", 0, 0, W * 4 / 5, H * 4 / 5, 2);
             popUp.Foreground = Sprite(widget, "Foreground", foreground, 0, H / 20, W * 7 / 10, H * 11 / 20, 3);
-            popUp.YesButton = Button<UIButtonLockable>(widget, "YesButton", "button_yes", -W / 5, -H * 3 / 10, W / 5, H / 8, 5);
+            var yes = Button<UIButtonLockable>(widget, "YesButton", "button_yes", -W / 5, -H * 3 / 10, W / 5, H / 8, 5);
+            yes.UseChildLock = true;
+            popUp.YesButton = yes;
             popUp.CancelButton = Button<UIButtonSimple>(widget, "CancelButton", "button_cancel", W / 5, -H * 3 / 10, W / 5, H / 8, 5);
             if (later)
             {

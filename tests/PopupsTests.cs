@@ -81,9 +81,13 @@ namespace Tests
             {
                 Assert.DoesNotContain("popup:", Start(null, null, "wait 1"));
             }
-            var output = Start(null, null, "wait 1", "hold YesButton 3", "wait 1");
-            Assert.Contains("popup: RateUsPopUp", output);
-            Assert.Contains("device: RateThisApp", output);
+            using (var play = new Play(data: _data))
+            {
+                var output = play.Output() + play.Run("wait 1", "click YesButton");
+                Assert.Contains("popup: RateUsPopUp", output);
+                Assert.DoesNotContain("device:", output);
+                Assert.Contains("device: RateThisApp", play.Run("hold YesButton 3"));
+            }
             Assert.DoesNotContain("popup:", Start(null, null, "wait 1"));
         }
 
