@@ -34,8 +34,7 @@ namespace Tests
             return Path.Combine(Path.GetDirectoryName(file), "Data");
         }
 
-        // One start of the app on the shared data folder with these installed apps (comma list): runs the commands,
-        // returns all printed.
+        // One start on the shared data folder, apps installed (comma list): runs the commands, returns the output.
         private string Start(string build, string apps, params string[] commands)
         {
             using (var play = new Play(build, _data, apps == null ? null : apps.Split(',').ToList()))
@@ -101,7 +100,7 @@ namespace Tests
         }
 
         [Fact]
-        public void CreditOfferOpensADayAfterFirstLaunchAndYesOpensTheAllInOneStorePage()
+        public void CreditOfferADayAfterFirstLaunchYesOpensAllInOneStorePage()
         {
             Assert.DoesNotContain("popup:", Start(null, Reading, "wait 1"));
             AgeFirstLaunch();
@@ -114,7 +113,7 @@ namespace Tests
         }
 
         [Fact]
-        public void CreditOfferSpriteFollowsBuildAndAppsItStopsAfterTwoShowingsInFullAndWithTheAllInOne()
+        public void CreditSpriteByBuildAndAppCountStopsAfterTwoInFullNoneWithAllInOne()
         {
             Start("lite", null);
             AgeFirstLaunch();
@@ -126,7 +125,7 @@ namespace Tests
         }
 
         [Fact]
-        public void LiteWithFullInstalledWarnsOkRunsTheFullVersionOtherButtonCloses()
+        public void LiteWithFullInstalledWarnsOkRunsFullCancelCloses()
         {
             var output = Start("lite", Letters, "wait 1", "show Title", "click OkButton", "click CancelButton", "wait 1", "show TextPopUp");
             Assert.Contains("text \"Warning\"", output);
@@ -135,7 +134,7 @@ namespace Tests
         }
 
         [Fact]
-        public void QueueShowsTheRequiredWarningThenOnlyTheHighestOptionalOffer()
+        public void AppQueueShowsTheWarningThenOnlyTheHighestOptionalOffer()
         {
             Starts("lite", 3);
             AgeFirstLaunch();
@@ -144,7 +143,7 @@ namespace Tests
         }
 
         [Fact]
-        public void EscapeAtTheStartPageOffersAPromotionAndYesOpensItsStorePage()
+        public void EscapeAtStartPageOffersAPromotionYesOpensItsStorePage()
         {
             var output = Start(null, null, "wait 1", "key escape", "wait 1", "show Message", "hold YesButton 3");
             Assert.Contains("Message: texture Promotion/reading", output);
@@ -153,7 +152,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PromotionSkipsInstalledAppsLaterKeepsItCancelMarksItNoneLeftQuits()
+        public void PromotionSkipsInstalledLaterKeepsCancelMarksNoneLeftQuits()
         {
             var apps = Reading + "," + AllInOne + ".lite";
             Assert.Contains("texture Promotion/numbers", Start(null, apps, "wait 1", "key escape", "wait 1", "show Message", "click LaterButton"));
@@ -242,7 +241,6 @@ namespace Tests
             }
         }
 
-        // A queued source that records its show and closes when asked.
         private class Source : NotifyHelperBase
         {
             public static readonly List<string> Shown = new List<string>();
@@ -255,7 +253,7 @@ namespace Tests
         }
 
         [Fact]
-        public void QueueShowsByPriorityEachAfterTheLastClosesAndOneOptionalPerSequence()
+        public void QueueShowsByPriorityOneAfterAnotherAndOneOptionalPerSequence()
         {
             Source.Shown.Clear();
             var high = new Source { Name = "high", Priority = 4 };
