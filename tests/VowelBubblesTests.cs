@@ -183,7 +183,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PauseHoldsTheBubblesAndTheBottleUntilPlayOrEscape()
+        public void PauseHoldsTheBubblesAndTheBottleUntilPlayEscapeOrLeaving()
         {
             using (var play = new Play(build: "full"))
             {
@@ -201,6 +201,8 @@ namespace Tests
                 play.Run("click ButtonPause", "wait 70", "click ButtonPause", "wait 55");
                 Assert.True(page.EnablePopLetterBubbles);
                 Assert.Contains("sound: Sounds/shared/got0", play.Run("wait 5"));
+                Assert.Contains("page: SelectGamePage", play.Run("click ButtonPause", "click BackButton"));
+                Assert.Equal(1f, Time.timeScale);
             }
         }
     }

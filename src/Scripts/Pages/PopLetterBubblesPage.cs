@@ -272,6 +272,7 @@ namespace Assets.Scripts.Pages
 
         public override void OnNavigatedFrom()
         {
+            if (IsGamePaused) UnpauseGame();
             Bubbles.Clear();
             BubbleFactory.Stop();
 
