@@ -32,12 +32,12 @@ namespace Device
 
         public uint CountInstalledApps(List<string> ids)
         {
-            return ids == null ? 0u : (uint)ids.Count(IsAppInstalled);
+            return (uint)ids.Count(IsAppInstalled);
         }
 
         public bool IsAppInstalled(string id)
         {
-            return InstalledApps != null && InstalledApps.Contains(id);
+            return InstalledApps.Contains(id);
         }
 
         public void ShowOtherApp(string id)

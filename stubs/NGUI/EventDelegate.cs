@@ -22,16 +22,12 @@ public class EventDelegate
         mMethodName = methodName;
     }
 
-    public bool Execute()
+    private void Execute()
     {
         if (mCallback != null)
         {
             mCallback();
-            return true;
-        }
-        if (mTarget == null || string.IsNullOrEmpty(mMethodName))
-        {
-            return false;
+            return;
         }
         const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         for (System.Type t = mTarget.GetType(); t != null; t = t.BaseType)
@@ -40,25 +36,16 @@ public class EventDelegate
             if (m != null)
             {
                 m.Invoke(mTarget, null);
-                return true;
+                return;
             }
         }
-        Debug.LogError("EventDelegate: " + mTarget.GetType().Name + " has no method " + mMethodName + "()");
-        return false;
     }
 
     public static void Execute(List<EventDelegate> list)
     {
-        if (list == null)
-        {
-            return;
-        }
         foreach (EventDelegate d in list.ToArray())
         {
-            if (d != null)
-            {
-                d.Execute();
-            }
+            d.Execute();
         }
     }
 

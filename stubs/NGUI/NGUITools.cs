@@ -28,10 +28,7 @@ public static class NGUITools
 
     public static void Destroy(UnityEngine.Object obj)
     {
-        if (obj != null)
-        {
-            UnityEngine.Object.Destroy(obj);
-        }
+        UnityEngine.Object.Destroy(obj);
     }
 
     private static void Attach(GameObject parent, GameObject go)
@@ -43,7 +40,7 @@ public static class NGUITools
         Transform t = go.transform;
         t.parent = parent.transform;
         t.localPosition = Vector3.zero;
-        t.localRotation = Quaternion.identity;
+        t.localEulerAngles = Vector3.zero;
         t.localScale = Vector3.one;
         go.layer = parent.layer;
     }

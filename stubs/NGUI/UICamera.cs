@@ -103,7 +103,7 @@ public class UICamera : MonoBehaviour
                 return;
             }
             state.pressed.SendMessage("OnDrag", delta);
-            if (!state.draggedOut && state.pressed != null && !IsUnder(state.pressed, touch.position))
+            if (!state.draggedOut && !IsUnder(state.pressed, touch.position))
             {
                 state.draggedOut = true;
                 state.pressed.SendMessage("OnDragOut");
@@ -117,7 +117,7 @@ public class UICamera : MonoBehaviour
                 return;
             }
             state.pressed.SendMessage("OnPress", false);
-            if (touch.phase == TouchPhase.Ended && !state.dragged && state.pressed != null)
+            if (touch.phase == TouchPhase.Ended && !state.dragged)
             {
                 state.pressed.SendMessage("OnClick");
             }

@@ -25,11 +25,6 @@ namespace UnityEngine
             Console.WriteLine(Text(message));
         }
 
-        public static void LogWarning(object message)
-        {
-            Console.WriteLine("warning: " + Text(message));
-        }
-
         public static void LogError(object message)
         {
             Console.WriteLine("error: " + Text(message));

@@ -3,11 +3,11 @@ using System;
 
 namespace UnityEngine
 {
-    public class Collider : Component
+    public abstract class Collider : Component
     {
         public bool enabled { get; set; } = true;
 
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+        public abstract Bounds bounds { get; }
     }
 
     public class BoxCollider : Collider
@@ -40,12 +40,11 @@ namespace UnityEngine
         }
     }
 
-    public class Collider2D : Component
+    public abstract class Collider2D : Component
     {
         public bool enabled { get; set; } = true;
-        public Vector2 offset { get; set; }
 
-        public virtual Bounds bounds { get { return new Bounds(transform.TransformPoint(offset), Vector3.zero); } }
+        public abstract Bounds bounds { get; }
     }
 
     public class CircleCollider2D : Collider2D
@@ -58,7 +57,7 @@ namespace UnityEngine
             {
                 var scale = transform.lossyScale;
                 float r = radius * Math.Max(Math.Abs(scale.x), Math.Abs(scale.y));
-                var result = new Bounds(transform.TransformPoint(offset), new Vector3(r * 2, r * 2, 0));
+                var result = new Bounds(transform.position, new Vector3(r * 2, r * 2, 0));
                 result.extents.z = float.PositiveInfinity;
                 return result;
             }

@@ -108,31 +108,20 @@ namespace UnityEngine
     public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
-        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal readonly IEnumerator routine;
         internal object waitFor;
         internal int yieldFrame;
-        internal float resumeTime;
         internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            stack.Push(routine);
+            this.routine = routine;
         }
     }
 
     public sealed class WaitForEndOfFrame
     {
-    }
-
-    public sealed class WaitForSeconds
-    {
-        internal readonly float seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
     }
 
     internal static class Messages

@@ -235,12 +235,8 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                var other = coroutine.waitFor as Coroutine;
                 var download = coroutine.waitFor as WWW;
-                bool ready = endOfFrame || (other != null ? other.done
-                    : download != null ? download.isDone
-                    : coroutine.waitFor is WaitForSeconds ? Time.time >= coroutine.resumeTime
-                    : coroutine.yieldFrame < _frame);
+                bool ready = endOfFrame || (download != null ? download.isDone : coroutine.yieldFrame < _frame);
                 if (ready)
                 {
                     Advance(coroutine);
@@ -251,41 +247,18 @@ namespace UnityEngine
 
         private static void Advance(Coroutine coroutine)
         {
-            while (!coroutine.done)
+            try
             {
-                var top = coroutine.stack.Peek();
-                bool moved;
-                try
-                {
-                    moved = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Console.WriteLine("error: " + e);
-                    coroutine.done = true;
-                    return;
-                }
-                if (!moved)
-                {
-                    coroutine.stack.Pop();
-                    coroutine.done = coroutine.stack.Count == 0;
-                    continue;
-                }
-                var current = top.Current;
-                if (current is IEnumerator)
-                {
-                    coroutine.stack.Push((IEnumerator)current);
-                    continue;
-                }
-                coroutine.waitFor = current;
-                coroutine.yieldFrame = _frame;
-                var seconds = current as WaitForSeconds;
-                if (seconds != null)
-                {
-                    coroutine.resumeTime = Time.time + seconds.seconds;
-                }
+                coroutine.done = !coroutine.routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("error: " + e);
+                coroutine.done = true;
                 return;
             }
+            coroutine.waitFor = coroutine.routine.Current;
+            coroutine.yieldFrame = _frame;
         }
     }
 }

@@ -10,10 +10,6 @@ namespace UnityEngine
         private bool _activeSelf;
         internal bool destroying;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, true)
         {
         }

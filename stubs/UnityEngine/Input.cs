@@ -5,32 +5,24 @@ namespace UnityEngine
 {
     public static class Time
     {
-        private static float _timeScale = 1f;
-
         public static float deltaTime { get; private set; }
         public static float time { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float timeSinceLevelLoad { get { return time; } }
 
-        public static float timeScale
-        {
-            get { return _timeScale; }
-            set { _timeScale = value < 0 ? 0 : value; }
-        }
+        public static float timeScale { get; set; } = 1f;
 
         internal static void Advance(float dt)
         {
-            unscaledDeltaTime = dt;
             unscaledTime += dt;
-            deltaTime = dt * _timeScale;
+            deltaTime = dt * timeScale;
             time += deltaTime;
         }
 
         internal static void Reset()
         {
-            deltaTime = time = unscaledDeltaTime = unscaledTime = 0;
-            _timeScale = 1f;
+            deltaTime = time = unscaledTime = 0;
+            timeScale = 1f;
         }
     }
 
@@ -48,7 +40,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27
     }
 

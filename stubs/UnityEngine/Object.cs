@@ -50,18 +50,7 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            var component = original as Component;
-            if (component != null)
-            {
-                var copy = Cloner.Clone(component.gameObject);
-                return copy.components[component.gameObject.components.IndexOf(component)];
-            }
-            var gameObject = original as GameObject;
-            if (gameObject == null)
-            {
-                throw new ArgumentException("Instantiate: only GameObjects and components can be cloned here");
-            }
-            return Cloner.Clone(gameObject);
+            return Cloner.Clone((GameObject)original);
         }
 
         private static bool IsNull(Object o)

@@ -51,8 +51,6 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        private readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
-
         public Material(Shader shader)
         {
             this.shader = shader;
@@ -60,26 +58,15 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
 
-        public Texture mainTexture
-        {
-            get { return GetTexture("_MainTex"); }
-            set { SetTexture("_MainTex", value); }
-        }
+        public Texture mainTexture { get; set; }
 
+        // Nothing is drawn, so no shader reads these.
         public void SetFloat(string name, float value)
         {
-            _properties[name] = value;
         }
 
         public void SetTexture(string name, Texture value)
         {
-            _properties[name] = value;
-        }
-
-        public Texture GetTexture(string name)
-        {
-            object value;
-            return _properties.TryGetValue(name, out value) ? value as Texture : null;
         }
     }
 

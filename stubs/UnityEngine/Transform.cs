@@ -36,12 +36,6 @@ namespace UnityEngine
             set { _localEuler = value; }
         }
 
-        public Quaternion localRotation
-        {
-            get { return Quaternion.Euler(_localEuler); }
-            set { _localEuler = value.eulerAngles; }
-        }
-
         public Vector3 eulerAngles
         {
             get
@@ -80,13 +74,6 @@ namespace UnityEngine
                 {
                     return;
                 }
-                for (var t = value; !ReferenceEquals(t, null); t = t._parent)
-                {
-                    if (ReferenceEquals(t, this))
-                    {
-                        throw new InvalidOperationException("Transform.parent: a transform cannot be parented under itself");
-                    }
-                }
                 Vector3 worldPosition = position, worldEuler = eulerAngles, worldScale = lossyScale;
                 bool wasActive = gameObject.activeInHierarchy;
                 Attach(value);
@@ -113,11 +100,6 @@ namespace UnityEngine
         public Transform GetChild(int index)
         {
             return children[index];
-        }
-
-        public int GetSiblingIndex()
-        {
-            return ReferenceEquals(_parent, null) ? Engine.roots.IndexOf(this) : _parent.children.IndexOf(this);
         }
 
         public void Translate(Vector3 translation)
