@@ -1,20 +1,12 @@
-// Stand-in for NGUI's EventDelegate: a parameterless callback, given directly or as a target component plus method name (found by reflection, any visibility).
+// Stand-in for NGUI's EventDelegate: a target component plus the name of its parameterless method (found by reflection, any visibility).
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
 public class EventDelegate
 {
-    public delegate void Callback();
-
-    private readonly Callback mCallback;
     private readonly MonoBehaviour mTarget;
     private readonly string mMethodName;
-
-    public EventDelegate(Callback call)
-    {
-        mCallback = call;
-    }
 
     public EventDelegate(MonoBehaviour target, string methodName)
     {
@@ -24,11 +16,6 @@ public class EventDelegate
 
     private void Execute()
     {
-        if (mCallback != null)
-        {
-            mCallback();
-            return;
-        }
         const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         for (System.Type t = mTarget.GetType(); t != null; t = t.BaseType)
         {
@@ -47,16 +34,5 @@ public class EventDelegate
         {
             d.Execute();
         }
-    }
-
-    public static EventDelegate Add(List<EventDelegate> list, Callback callback)
-    {
-        EventDelegate d = list.Find(e => e.mCallback == callback);
-        if (d == null)
-        {
-            d = new EventDelegate(callback);
-            list.Add(d);
-        }
-        return d;
     }
 }

@@ -39,16 +39,6 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        public static void Run(float seconds, float frame = 1f / 30)
-        {
-            while (seconds > 1e-6f)
-            {
-                float dt = Math.Min(frame, seconds);
-                Step(dt);
-                seconds -= dt;
-            }
-        }
-
         public static void Reset()
         {
             foreach (var root in roots.ToArray())

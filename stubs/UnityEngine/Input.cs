@@ -71,7 +71,6 @@ namespace UnityEngine
         }
 
         public static int touchCount { get { return _touches.Length; } }
-        public static Touch[] touches { get { return (Touch[])_touches.Clone(); } }
 
         public static Touch GetTouch(int index)
         {

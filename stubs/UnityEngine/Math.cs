@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (headless): vectors, colours, Mathf, Bounds and Random.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -35,13 +34,10 @@ namespace UnityEngine
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
         public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-        public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-
-        public override string ToString() { return Format.Join(x, y); }
     }
 
     public struct Vector3
@@ -74,9 +70,6 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
         public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-        public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
-
-        public override string ToString() { return Format.Join(x, y, z); }
     }
 
     public struct Vector4
@@ -97,7 +90,6 @@ namespace UnityEngine
         public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w); }
         public static Vector4 operator -(Vector4 a, Vector4 b) { return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w); }
         public static Vector4 operator *(Vector4 a, float d) { return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d); }
-        public static Vector4 operator *(float d, Vector4 a) { return a * d; }
     }
 
     public struct Color
@@ -124,8 +116,6 @@ namespace UnityEngine
 
         public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
         public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
-
-        public override string ToString() { return "RGBA" + Format.Join(r, g, b, a); }
     }
 
     public struct Color32
@@ -160,7 +150,6 @@ namespace UnityEngine
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
         public static float Sign(float f) { return f >= 0 ? 1f : -1f; }
         public static int Max(int a, int b) { return Math.Max(a, b); }
-        public static float Max(float a, float b) { return Math.Max(a, b); }
         public static float Clamp01(float f) { return f < 0 ? 0 : f > 1 ? 1 : f; }
 
         public static float DeltaAngle(float current, float target)
@@ -204,18 +193,5 @@ namespace UnityEngine
         private static readonly System.Random _random = new System.Random();
 
         public static int Range(int min, int max) { return max <= min ? min : _random.Next(min, max); }
-    }
-
-    internal static class Format
-    {
-        public static string Join(params float[] values)
-        {
-            var parts = new string[values.Length];
-            for (int i = 0; i < values.Length; i++)
-            {
-                parts[i] = values[i].ToString("F2", CultureInfo.InvariantCulture);
-            }
-            return "(" + string.Join(", ", parts) + ")";
-        }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (headless): Camera projection, Material, Shader, textures, renderers and ParticleSystem (nothing is drawn).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -35,17 +34,9 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        private static readonly Dictionary<string, Shader> Known = new Dictionary<string, Shader>();
-
         public static Shader Find(string name)
         {
-            Shader shader;
-            if (!Known.TryGetValue(name, out shader) || !shader)
-            {
-                shader = new Shader { name = name };
-                Known[name] = shader;
-            }
-            return shader;
+            return new Shader { name = name };
         }
     }
 
@@ -53,10 +44,7 @@ namespace UnityEngine
     {
         public Material(Shader shader)
         {
-            this.shader = shader;
         }
-
-        public Shader shader { get; set; }
 
         public Texture mainTexture { get; set; }
 
