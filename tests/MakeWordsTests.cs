@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using System.IO;
 using Assets.Scripts.Pages;
 using Assets.Scripts.Pages.MakeWords;
@@ -16,7 +17,7 @@ namespace Tests
         private static MakeWordsPage Open(Play play)
         {
             play.Run("wait 2", "click PlayButton", "click MakeWordsButton", "wait 2");
-            return play.Commands.Find("MakeWordsPage").GetComponent<MakeWordsPage>();
+            return Engine.Objects<MakeWordsPage>().Single();
         }
 
         private static GameObject Place(MakeWordsPage page, int i)

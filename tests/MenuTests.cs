@@ -206,7 +206,7 @@ namespace Tests
         }
 
         [Fact]
-        public void LockedGameInLiteShowsTheLockAndOffersTheFullVersion()
+        public void LockedGameInLiteOffersTheFullVersionWhosePopUpBackClosesBeforeThePage()
         {
             using (var play = new Play(build: "lite"))
             {
@@ -215,16 +215,7 @@ namespace Tests
                 Assert.Contains("BowlingButton: texture Images/SelectGame/Bowling\n", output.Replace("\r", ""));
                 Assert.Contains("popup: FullVersionImagePopUp", output);
                 Assert.DoesNotContain("page: BuildLetterBlocksPage", output);
-            }
-        }
-
-        [Fact]
-        public void BackClosesThePopUpBeforeThePage()
-        {
-            using (var play = new Play(build: "lite"))
-            {
-                play.Run("wait 1", "click PlayButton", "wait 1", "click BuildLetterBlocksButton", "wait 1");
-                var output = play.Run("key escape", "wait 1", "show SelectGamePage");
+                output = play.Run("key escape", "wait 1", "show SelectGamePage");
                 Assert.DoesNotContain("page:", output);
                 Assert.DoesNotContain("FullVersionImagePopUp", output);
                 Assert.Contains("page: StartMenuPage", play.Run("key escape", "wait 1"));

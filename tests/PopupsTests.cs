@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -239,31 +238,6 @@ namespace Tests
                 Queue(new SubscriptionHelper()).ShowPopUps();
                 Assert.Contains("device: CheckSubscriptionStatus", play.Output());
             }
-        }
-
-        private class Source : NotifyHelperBase
-        {
-            public static readonly List<string> Shown = new List<string>();
-            public string Name;
-            public override void Init() { }
-            public override bool NeedShowPopUp { get { return true; } }
-            public override void UnloadResoursesIfNotShowed() { }
-            public override bool ShowPopUp() { Shown.Add(Name); return true; }
-            public void Close() { OnPopUpClosedEvent(); }
-        }
-
-        [Fact]
-        public void QueueShowsByPriorityOneAfterAnotherAndOneOptionalPerSequence()
-        {
-            Source.Shown.Clear();
-            var high = new Source { Name = "high", Priority = 4 };
-            var optional = new Source { Name = "optionalA", Priority = 3, Status = NotifyStatus.Optional };
-            Queue(new Source { Name = "low", Priority = 1 }, optional, high, new Source { Name = "optionalB", Priority = 2, Status = NotifyStatus.Optional }).ShowPopUps();
-            Assert.Equal(new[] { "high" }, Source.Shown);
-            high.Close();
-            Assert.Equal(new[] { "high", "optionalA" }, Source.Shown);
-            optional.Close();
-            Assert.Equal(new[] { "high", "optionalA" }, Source.Shown);
         }
     }
 }

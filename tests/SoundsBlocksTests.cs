@@ -17,7 +17,7 @@ namespace Tests
 
         private static T Page<T>(Play play) where T : Component
         {
-            return play.Scene.Pages.OfType<T>().First();
+            return Engine.Objects<T>().Single();
         }
 
         private static string Open(Play play, string game)

@@ -19,7 +19,7 @@ namespace Tests
         private static IdentifyVowelPage OpenVowels(Play play, out string output)
         {
             output = play.Run("wait 2", "click PlayButton", "wait 1", "click IdentifyVowelButton", "wait 6");
-            return (IdentifyVowelPage)play.Scene.Page("IdentifyVowelPage");
+            return Engine.Objects<IdentifyVowelPage>().Single();
         }
 
         private static Duck Standing(IdentifyVowelPage page, bool vowel)
@@ -37,7 +37,7 @@ namespace Tests
         private static PopLetterBubblesPage OpenBubbles(Play play, out string output)
         {
             output = play.Run("wait 2", "click PlayButton", "wait 1", "click PopLetterBubblesButton", "wait 9");
-            return (PopLetterBubblesPage)play.Scene.Page("PopLetterBubblesPage");
+            return Engine.Objects<PopLetterBubblesPage>().Single();
         }
 
         // The first letter bubble on screen that is (or is not) the round's letter, waiting up to 30 s for one.

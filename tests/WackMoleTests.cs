@@ -4,6 +4,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using Assets.Scripts.Pages;
 using Assets.Scripts.Pages.WackMole;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -30,7 +31,7 @@ namespace Tests
 
         private static WackMolePage Page(Play play)
         {
-            return (WackMolePage)play.Scene.Page("WackMolePage");
+            return Engine.Objects<WackMolePage>().Single();
         }
 
         // Waits for a mole fully up, not yet lit by a press, whose letter passes the test.

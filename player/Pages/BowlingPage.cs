@@ -11,12 +11,8 @@ namespace Player
     {
         private void BuildBowlingPage()
         {
-            var page = AddPage<BowlingPage>("BowlingPage");
+            var page = GamePage<BowlingPage>("BowlingLayout", true, out var layout);
             page.ManipulationReporter = Reporter(page);
-            var layout = Layout(page, "BowlingLayout");
-            Picture(layout, "Background", "Images/Bowling/background", 0, 0, 2048, 1536, 0);
-            BackButton(layout);
-            HomeButton(layout);
 
             var cards = Go("CardsBoxCollider", layout, -740, 330);
             for (var i = 0; i < 6; i++)
@@ -63,7 +59,6 @@ namespace Player
             }
             page.BallsColors = new List<Color> { Color.red, Color.blue, Color.green, Color.yellow, new Color(1, 0.5f, 0, 1) };
             page.GameDisplay = Sprite(layout, "GameDisplay", "0", 800, 660, 120, 160, 30);
-            AddGame(page, true);
         }
 
         private static Ball MakeBall(GameObject parent, string name, float x, float y, int size)

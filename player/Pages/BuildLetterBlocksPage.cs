@@ -12,11 +12,9 @@ namespace Player
     {
         private void BuildBuildLetterBlocksPage()
         {
-            var page = AddPage<BuildLetterBlocksPage>("BuildLetterBlocksPage");
+            var page = GamePage<BuildLetterBlocksPage>("GameLayout", false, out var layout);
             page.TouchReporter = Reporter(page);
-            var layout = Go("GameLayout", page.gameObject);
-            page.GameLayout = layout.AddComponent<Scaler>();
-            Picture(layout, "Background", "Images/BuildLetterBlocks/background", 0, 0, 2048, 1536, 0);
+            page.GameLayout = layout.GetComponent<Scaler>();
             page.Cube3D = Cube(layout, 1536 * 0.12f, "1", "2", "3", "4");
             page.AnswerContainer = Go("AnswerContainer", layout);
             page.NextSetOffset = new Vector2(2048, 0);
@@ -29,11 +27,8 @@ namespace Player
                 page.LampsManager.Lamps.Add(Sprite(lamps, "Lamp_" + (char)('a' + i), "lamp_off", -650 + 52 * i, 0, 48, 60, 5));
             }
             page.Curtan = Curtain(layout, 0, 1000);
-            BackButton(layout);
-            HomeButton(layout);
             NextPrevButtons(page, layout);
             page.HintHand = Hand(layout);
-            AddGame(page, false);
         }
 
         // Four answers, each a picture with its collider on its own GameObject (the drag moves that GameObject).

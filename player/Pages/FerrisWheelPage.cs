@@ -10,11 +10,7 @@ namespace Player
     {
         private void BuildFerrisWheelPage()
         {
-            var page = AddPage<FerrisWheelPage>("FerrisWheelPage");
-            var layout = Layout(page, "FerrisWheelLayout");
-            Picture(layout, "Background", "Images/FerrisWheel/background", 0, 0, 2048, 1536, 0);
-            BackButton(layout);
-            HomeButton(layout);
+            var page = GamePage<FerrisWheelPage>("FerrisWheelLayout", false, out var layout);
             var wheelGo = Go("Wheel", layout, 300, 120);
             page.Wheel = wheelGo.AddComponent<Wheel>();
             Widget<UISprite>(wheelGo, 1100, 1100, 1).spriteName = "wheel";
@@ -50,7 +46,6 @@ namespace Player
                 page.Kids.Add(kid);
             }
             page.HintHand = Hand(layout);
-            AddGame(page, false);
         }
     }
 

@@ -10,12 +10,8 @@ namespace Player
     {
         private void BuildIdentifyVowelPage()
         {
-            var page = AddPage<IdentifyVowelPage>("IdentifyVowelPage");
-            var layout = Go("GameLayout", page.gameObject);
-            page.GameLayout = layout.AddComponent<Scaler>();
-            Picture(layout, "Background", "Images/IdentifyVowel/background", 0, 0, 2048, 1536, 0);
-            BackButton(layout);
-            HomeButton(layout);
+            var page = GamePage<IdentifyVowelPage>("GameLayout", false, out var layout);
+            page.GameLayout = layout.GetComponent<Scaler>();
 
             var duck = Go("Duck", Prefabs);
             var duckView = duck.AddComponent<Duck>();
@@ -42,7 +38,6 @@ namespace Player
             var timer = Go("Timer", layout, 940, 0);
             page.Timer = timer.AddComponent<Timer>();
             page.Timer.Progress = Sprite(timer, "Progress", "timer_progress", 0, -270, 60, 60, 30).gameObject;
-            AddGame(page, false);
         }
     }
 }

@@ -9,10 +9,8 @@ namespace Player
     {
         private void BuildLearnSoundsPage()
         {
-            var page = AddPage<LearnSoundsPage>("LearnSoundsPage");
+            var page = GamePage<LearnSoundsPage>("LearnSoundsLayout", true, out var layout);
             page.TouchReporter = Reporter(page);
-            var layout = Layout(page, "LearnSoundsLayout");
-            Picture(layout, "Background", "Images/LearnSounds/background", 0, 0, 2048, 1536, 0);
             page.Cube3D = Cube(layout, 180, "1", "2", "3", "4");
             page.Baloons = new List<UnityEngine.GameObject>();
             for (var i = 0; i < 26; i++)
@@ -23,11 +21,8 @@ namespace Player
                 page.Baloons.Add(balloon);
             }
             page.Curtan = Curtain(layout, 0, 1000);
-            BackButton(layout);
-            HomeButton(layout);
             NextPrevButtons(page, layout);
             page.HintHand = Hand(layout);
-            AddGame(page, true);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Assets.FenvilorLib.Unity3D.Layout;
+using Assets.FenvilorLib.Unity3D.Pages;
 using Assets.Scripts.Pages;
 using Assets.Scripts.Pages.MakeWords;
 using UnityEngine;
@@ -12,11 +13,10 @@ namespace Player
     {
         private void BuildMakeWordsPage()
         {
-            var page = AddPage<MakeWordsPage>("MakeWordsPage");
+            var page = GamePage<MakeWordsPage>("GameLayout", false, out var layout);
             page.PointerManipulationReporter = Reporter(page);
-            var layout = Go("GameLayout", page.gameObject);
-            page.GameLayout = layout.AddComponent<Scaler>();
-            Picture(layout, "Background", "Images/MakeWords/background", 0, 0, 2048, 1536, 0);
+            page.GameLayout = layout.GetComponent<Scaler>();
+            page.HomeButton = layout.GetComponentInChildren<UIButtonGoHome>(true).gameObject;
             page.Answer = Picture(layout, "Answer", null, 0, 260, 640, 480, 2);
             Collider(page.Answer.gameObject, 640, 480);
             page.PlacesLayout = Go("PlacesLayout", layout);
@@ -32,11 +32,8 @@ namespace Player
             page.Hands.BottomYPosition = -1000;
             page.Hands.TopYPosition = -600;
             page.PiecePrefab = PiecePrefab();
-            BackButton(layout);
-            page.HomeButton = HomeButton(layout);
             NextPrevButtons(page, layout);
             page.HintHand = Hand(layout);
-            AddGame(page, false);
         }
 
         // A puzzle piece: the collider on the root (centre and width set per type), three layers and the letter.

@@ -14,12 +14,9 @@ namespace Player
     {
         private void BuildPopLetterBubblesPage()
         {
-            var page = AddPage<PopLetterBubblesPage>("PopLetterBubblesPage");
-            var layout = Go("GameLayout", page.gameObject);
-            var scaler = layout.AddComponent<Scaler>();
-            Picture(layout, "Background", "Images/PopLetterBubbles/background", 0, 0, 2048, 1536, 0);
+            var page = GamePage<PopLetterBubblesPage>("GameLayout", false, out var layout);
             var factory = Go("BubbleFactory", layout).AddComponent<BubbleFactory>();
-            factory.GameLayout = scaler;
+            factory.GameLayout = layout.GetComponent<Scaler>();
             factory.BubblesLayout = Go("BubblesLayout", layout);
             factory.BubblePrefab = BubblePrefab();
             factory.correctRateDEBUG = 3;
@@ -44,9 +41,6 @@ namespace Player
             pause.NormalSpriteName = "button_pause_normal";
             pause.PressedSpriteName = "button_pause_pressed";
             page.ButtonPause = pause.gameObject.AddComponent<UIButtonSimple>();
-            BackButton(layout);
-            HomeButton(layout);
-            AddGame(page, false);
         }
 
         // A debug row "<name>Row" holding "<name>Slider" (wired to factory.method) and the label "<name>".

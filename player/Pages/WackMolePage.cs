@@ -11,13 +11,9 @@ namespace Player
     {
         private void BuildWackMolePage()
         {
-            var page = AddPage<WackMolePage>("WackMolePage");
+            var page = GamePage<WackMolePage>("WackMoleLayout", false, out var layout);
             page.TouchReporter = Reporter(page);
             page.StartDelaySeconds = 6;
-            var layout = Layout(page, "WackMoleLayout");
-            Picture(layout, "Background", "Images/WackMole/background", 0, 0, 2048, 1536, 0);
-            BackButton(layout);
-            HomeButton(layout);
 
             var lamps = Go("LampsTimer", layout, 0, 660);
             page.Timer = lamps.AddComponent<LampsTimer>();
@@ -58,7 +54,6 @@ namespace Player
                 mole.MaxYPosition = 0;
                 page.Moles.Add(mole);
             }
-            AddGame(page, false);
         }
     }
 }
