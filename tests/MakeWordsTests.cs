@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using System.IO;
 using Assets.Scripts.Pages;
 using Assets.Scripts.Pages.MakeWords;
 using Player;
@@ -90,27 +89,19 @@ namespace Tests
         public void NextWrapsPastTheLastWordAndIsKeptBetweenRuns()
         {
             var words = Tasks.GetWords();
-            var data = Directory.CreateTempSubdirectory("program-test").FullName;
-            try
+            using (var play = new Play(build: "full"))
             {
-                using (var play = new Play(build: "full", data: data))
+                var page = Open(play);
+                play.Run("click PrevButton");
+                Assert.Equal(words[words.Count - 1], page.CurrentWord);
+                play.Run("click NextButton");
+                Assert.Equal(words[0], page.CurrentWord);
+                play.Run("click NextButton");
+                Assert.Equal(words[1], page.CurrentWord);
+                using (var next = new Play(build: "full", data: play.Data))
                 {
-                    var page = Open(play);
-                    play.Run("click PrevButton");
-                    Assert.Equal(words[words.Count - 1], page.CurrentWord);
-                    play.Run("click NextButton");
-                    Assert.Equal(words[0], page.CurrentWord);
-                    play.Run("click NextButton");
-                    Assert.Equal(words[1], page.CurrentWord);
+                    Assert.Equal(words[1], Open(next).CurrentWord);
                 }
-                using (var play = new Play(build: "full", data: data))
-                {
-                    Assert.Equal(words[1], Open(play).CurrentWord);
-                }
-            }
-            finally
-            {
-                Directory.Delete(data, true);
             }
         }
     }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Assets.FenvilorLib.Unity3D.Application;
 using Player;
@@ -36,26 +35,17 @@ namespace Tests
         [Fact]
         public void MusicButtonTurnsMusicOffAndTheChoiceIsKept()
         {
-            var data = Directory.CreateTempSubdirectory("program-test").FullName;
-            try
+            using (var play = new Play(build: "lite"))
             {
-                using (var play = new Play(build: "lite", data: data))
+                Assert.Contains("sprite sound_off_normal", play.Run("wait 1", "click MusicButton", "show MusicButton"));
+                Assert.False(Music().isPlaying);
+                using (var next = new Play(build: "lite", data: play.Data))
                 {
-                    var output = play.Run("wait 1", "click MusicButton", "show MusicButton");
-                    Assert.Contains("sprite sound_off_normal", output);
+                    Assert.Contains("sprite sound_off_normal", next.Run("wait 1", "show MusicButton"));
                     Assert.False(Music().isPlaying);
-                }
-                using (var play = new Play(build: "lite", data: data))
-                {
-                    Assert.Contains("sprite sound_off_normal", play.Run("wait 1", "show MusicButton"));
-                    Assert.False(Music().isPlaying);
-                    Assert.Contains("sprite sound_on_normal", play.Run("click MusicButton", "show MusicButton"));
+                    Assert.Contains("sprite sound_on_normal", next.Run("click MusicButton", "show MusicButton"));
                     Assert.True(Music().isPlaying);
                 }
-            }
-            finally
-            {
-                Directory.Delete(data, true);
             }
         }
 
@@ -95,11 +85,7 @@ namespace Tests
             using (var play = new Play(build: "full"))
             {
                 Assert.Contains("FullVersionButton: sprite button_full_version (hidden)", play.Run("wait 1", "show StartMenuLayout"));
-            }
-            var data = Directory.CreateTempSubdirectory("program-test").FullName;
-            try
-            {
-                var scene = Scene.Build(new Settings { Build = "lite", DataPath = data });
+                var scene = Scene.Build(new Settings { Build = "lite", DataPath = play.Data });
                 scene.Application.ShowExternalLinks = false;
                 var commands = new Commands(scene);
                 commands.Wait(1);
@@ -107,10 +93,6 @@ namespace Tests
                 {
                     Assert.False(commands.Find(name, true).activeSelf, name);
                 }
-            }
-            finally
-            {
-                Directory.Delete(data, true);
             }
         }
 

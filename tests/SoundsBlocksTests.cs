@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Assets.Scripts.Pages;
@@ -51,34 +50,26 @@ namespace Tests
         [Fact]
         public void LearnSoundsUnlocksALetterWhenAllFourFacesAreSeen()
         {
-            var data = Directory.CreateTempSubdirectory("program-test").FullName;
-            try
+            using (var play = new Play(build: "full"))
             {
-                using (var play = new Play(build: "full", data: data))
+                var page = Page<LearnSoundsPage>(play);
+                Assert.Contains("sound: Sounds/LearnSounds/turnabcblock", Open(play, "LearnSounds"));
+                var output = play.Run(TurnLeft.Concat(TurnLeft).Concat(TurnLeft).Concat(new[] { "wait 2" }).ToArray());
+                Ordered(output, "sound: Sounds/a_2", "sound: Sounds/a_3", "sound: Sounds/a_4", "baloon_appear2");
+                Assert.Equal(1, App.AppOptions.LearnSounds_LastUnlockedLetter);
+                Assert.True(page.Baloons[0].activeSelf);
+                Assert.False(page.Baloons[1].activeSelf);
+                Assert.True(page.NextButton.activeSelf);
+                play.Run("wait 8");
+                Assert.True(page.HintHand.gameObject.activeSelf);
+                Assert.Contains("sound: Sounds/b_1", play.Run("click NextButton"));
+                using (var next = new Play(build: "full", data: play.Data))
                 {
-                    var page = Page<LearnSoundsPage>(play);
-                    Assert.Contains("sound: Sounds/LearnSounds/turnabcblock", Open(play, "LearnSounds"));
-                    var output = play.Run(TurnLeft.Concat(TurnLeft).Concat(TurnLeft).Concat(new[] { "wait 2" }).ToArray());
-                    Ordered(output, "sound: Sounds/a_2", "sound: Sounds/a_3", "sound: Sounds/a_4", "baloon_appear2");
-                    Assert.Equal(1, App.AppOptions.LearnSounds_LastUnlockedLetter);
-                    Assert.True(page.Baloons[0].activeSelf);
-                    Assert.False(page.Baloons[1].activeSelf);
-                    Assert.True(page.NextButton.activeSelf);
-                    play.Run("wait 8");
-                    Assert.True(page.HintHand.gameObject.activeSelf);
-                    Assert.Contains("sound: Sounds/b_1", play.Run("click NextButton"));
-                }
-                using (var play = new Play(build: "full", data: data))
-                {
-                    var page = Page<LearnSoundsPage>(play);
-                    Open(play, "LearnSounds");
+                    page = Page<LearnSoundsPage>(next);
+                    Open(next, "LearnSounds");
                     Assert.Equal("b", page.Cube3D.NearFace.Letter);
                     Assert.True(page.Baloons[0].activeSelf);
                 }
-            }
-            finally
-            {
-                Directory.Delete(data, true);
             }
         }
 
@@ -106,41 +97,33 @@ namespace Tests
         [Fact]
         public void BuildLetterBlocksLightsTheLampWhenTheCubeIsFull()
         {
-            var data = Directory.CreateTempSubdirectory("program-test").FullName;
-            try
+            using (var play = new Play(build: "full"))
             {
-                using (var play = new Play(build: "full", data: data))
+                var page = Page<BuildLetterBlocksPage>(play);
+                Ordered(Open(play, "BuildLetterBlocks"), "beginning_sound_intro", "sound: Sounds/BuildLetterBlocks/a_7");
+                Assert.Equal("a_1", page.Cube3D.NearFace.Name);
+                var output = "";
+                for (var i = 0; i < 3; i++)
                 {
-                    var page = Page<BuildLetterBlocksPage>(play);
-                    Ordered(Open(play, "BuildLetterBlocks"), "beginning_sound_intro", "sound: Sounds/BuildLetterBlocks/a_7");
-                    Assert.Equal("a_1", page.Cube3D.NearFace.Name);
-                    var output = "";
-                    for (var i = 0; i < 3; i++)
-                    {
-                        Assert.True(page.Cube3D.GetVisibleFace().IsEmpty);
-                        output += DropPicture(play, page, true, 512, 476);
-                        output += play.Run("touch down 512 476", "touch move 300 476", "touch up 300 476", "wait 2");
-                    }
-                    Assert.Contains("first_letter_sound_lightbulb3", output);
-                    Assert.True(page.Cube3D.IsUnlocked());
-                    Assert.Equal(new[] { "a_1", "a_2", "a_3", "a_4" }, new[] { page.Cube3D.NearFace, page.Cube3D.RightFace, page.Cube3D.FarFace, page.Cube3D.LeftFace }.Select(f => f.Name));
-                    Assert.Equal("lamp_on", page.LampsManager.Lamps[0].spriteName);
-                    Assert.Equal(1, App.AppOptions.BuildBlocks_LastUnlockedLetter);
-                    Assert.True(page.NextButton.activeSelf);
-                    Assert.Contains("sound: Sounds/b_1", play.Run("click NextButton", "wait 2"));
-                    Assert.Equal("b", page.CurrentLetter);
+                    Assert.True(page.Cube3D.GetVisibleFace().IsEmpty);
+                    output += DropPicture(play, page, true, 512, 476);
+                    output += play.Run("touch down 512 476", "touch move 300 476", "touch up 300 476", "wait 2");
                 }
-                using (var play = new Play(build: "full", data: data))
+                Assert.Contains("first_letter_sound_lightbulb3", output);
+                Assert.True(page.Cube3D.IsUnlocked());
+                Assert.Equal(new[] { "a_1", "a_2", "a_3", "a_4" }, new[] { page.Cube3D.NearFace, page.Cube3D.RightFace, page.Cube3D.FarFace, page.Cube3D.LeftFace }.Select(f => f.Name));
+                Assert.Equal("lamp_on", page.LampsManager.Lamps[0].spriteName);
+                Assert.Equal(1, App.AppOptions.BuildBlocks_LastUnlockedLetter);
+                Assert.True(page.NextButton.activeSelf);
+                Assert.Contains("sound: Sounds/b_1", play.Run("click NextButton", "wait 2"));
+                Assert.Equal("b", page.CurrentLetter);
+                using (var next = new Play(build: "full", data: play.Data))
                 {
-                    var page = Page<BuildLetterBlocksPage>(play);
-                    Open(play, "BuildLetterBlocks");
+                    page = Page<BuildLetterBlocksPage>(next);
+                    Open(next, "BuildLetterBlocks");
                     Assert.Equal("lamp_on", page.LampsManager.Lamps[0].spriteName);
                     Assert.Equal("lamp_off", page.LampsManager.Lamps[1].spriteName);
                 }
-            }
-            finally
-            {
-                Directory.Delete(data, true);
             }
         }
 
