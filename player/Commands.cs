@@ -14,7 +14,7 @@ namespace Player
     // click, hold and drag use finger 1.
     public class Commands
     {
-        public const float FrameTime = 1f / 30;
+        private const float FrameTime = 1f / 30;
         private const int DragFrames = 10;
 
         public readonly Scene Scene;
@@ -181,7 +181,7 @@ namespace Player
         }
 
         // Steps one frame with these touches (plus finger 0 held still while it is down), then reports.
-        public void Frame(params Touch[] touches)
+        private void Frame(params Touch[] touches)
         {
             var all = touches.ToList();
             if (_fingerDown && all.TrueForAll(t => t.fingerId != 0))
@@ -265,7 +265,7 @@ namespace Player
         }
 
         // Prints the object's state, screen point and children, then each widget on it and below it.
-        public void Show(GameObject go)
+        private void Show(GameObject go)
         {
             var p = ScreenPoint(go);
             Console.WriteLine("{0}: active {1}/{2} at {3},{4}", go.name, go.activeSelf, go.activeInHierarchy, Math.Round(p.x), Math.Round(p.y));
