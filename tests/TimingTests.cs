@@ -57,7 +57,7 @@ namespace Tests
                 add("to zero", new DoubleAnimation { From = 5 });
                 add("bounce", new DoubleAnimation { From = 0, To = 2, EasingFunction = new BounceEase { EasingMode = EasingMode.EaseOut } });
                 add("back", new Vector3Animation { From = Vector3.zero, To = Vector3.one, EasingFunction = new BackEase() });
-                add("quadratic", new Vector2Animation { From = Vector2.zero, To = new Vector2(4, 2), EasingFunction = new QuadraticEase { EasingMode = EasingMode.EaseInOut } });
+                add("quadratic", new Vector2Animation { From = Vector2.zero, To = new Vector2(4, 2), EasingFunction = new QuadraticEase { EasingMode = EasingMode.EaseOut } });
                 storyboard.Begin();
                 play.Commands.Wait(1);
 

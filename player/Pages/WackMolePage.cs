@@ -13,7 +13,6 @@ namespace Player
         {
             var page = AddPage<WackMolePage>("WackMolePage");
             page.TouchReporter = Reporter(page);
-            page.StartDelaySeconds = 6;
             var layout = Layout(page, "WackMoleLayout");
             Picture(layout, "Background", "Images/WackMole/background", 0, 0, 2048, 1536, 0);
             BackButton(layout);

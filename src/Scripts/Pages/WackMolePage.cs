@@ -19,9 +19,11 @@ namespace Assets.Scripts.Pages
         public UILabel MiddleLabel;
         public UILabel SuffixLabel;
         public List<Mole> Moles = new List<Mole>();
-        public float StartDelaySeconds = 2;
-        public float NextGameDelaySeconds = 3;
-        public float MoleIntervalSeconds = 1;
+
+        // Moles rise when the time game's intro sounds are over.
+        private const float StartDelaySeconds = 6;
+        private const float NextGameDelaySeconds = 3;
+        private const float MoleIntervalSeconds = 1;
 
         private WakeMoleTimeGame _timeGame;
         private WakeMoleWordGame _wordGame;

@@ -45,7 +45,7 @@ namespace Assets.FenvilorLib.Unity3D.Application {
     public string BuildName;
     public bool ShowExternalLinks = true;
     public bool ShowGetFullVersionAllInOnePopup;
-    public List<string> Promos = new List<string>();
+    public List<string> Promos;
     public LoadPage LoadTypeBase;
     public bool BackNavigationByEscape = true;
     public Action ReturnFromStoreAction;
@@ -106,11 +106,8 @@ namespace Assets.FenvilorLib.Unity3D.Application {
         return;
       }
       _promotionAsked = true;
-      try {
-        new PromotionsHelper().PreparePromotion(NavigationController.ActivPage());
-      } finally {
-        _promotionAsked = false;
-      }
+      new PromotionsHelper().PreparePromotion(NavigationController.ActivPage());
+      _promotionAsked = false;
     }
 
     public void ShowGetFullVersionAllInOneBanner() {

@@ -6,8 +6,8 @@ using UnityEngine;
 
 namespace Assets.FenvilorLib.Unity3D.Layout {
   public class Scaler : MonoBehaviour {
-    public float DesignWidth = 2048;
-    public float DesignHeight = 1536;
+    private const float DesignWidth = 2048;
+    private const float DesignHeight = 1536;
 
     private void Awake() {
       Scale();

@@ -5,7 +5,6 @@
  */
 using System;
 using System.IO;
-using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
@@ -21,11 +20,6 @@ namespace Assets.FenvilorLib.Unity3D.LocalStorage {
     private const string PromoShownPrefix = "PromoShown_";
     private const string NotificationShownSuffix = "_shown";
     private const string NotificationLaterSuffix = "_later";
-
-    private static readonly JsonSerializerOptions WriteOptions = new JsonSerializerOptions {
-      WriteIndented = true,
-      Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
-    };
 
     public int LaunchCount {
       get { return (int)GetValueOrDefault(LaunchCountName, 0); }
@@ -103,7 +97,7 @@ namespace Assets.FenvilorLib.Unity3D.LocalStorage {
         ["value"] = JsonSerializer.SerializeToNode(value, value.GetType())
       };
       Directory.CreateDirectory(UnityEngine.Application.persistentDataPath);
-      File.WriteAllText(FilePath(), values.ToJsonString(WriteOptions));
+      File.WriteAllText(FilePath(), values.ToJsonString());
     }
 
     private static JsonObject Load() {

@@ -76,9 +76,6 @@ namespace Assets.FenvilorLib.Unity3D.Media {
     }
 
     public void StopSoundsLine(List<string> line) {
-      if (line == null) {
-        return;
-      }
       foreach (var timer in _pending.Where(pair => pair.Value == line).Select(pair => pair.Key).ToList()) {
         Cancel(timer);
       }

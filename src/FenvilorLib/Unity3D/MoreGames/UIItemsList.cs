@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Assets.FenvilorLib.Unity3D.MoreGames {
   public class UIItemsList : MonoBehaviour {
-    public float Spacing = 120;
+    private const float Spacing = 120;
 
     public void OnReposition() {
       var items = GetComponentsInChildren<Transform>().Where(item => item.parent == transform).ToList();

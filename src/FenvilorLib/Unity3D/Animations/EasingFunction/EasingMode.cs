@@ -1,7 +1,5 @@
 namespace Assets.FenvilorLib.Unity3D.Animations.EasingFunction {
   public enum EasingMode {
-    EaseIn,
-    EaseOut,
-    EaseInOut
+    EaseOut
   }
 }
