@@ -36,9 +36,6 @@ namespace Assets.FenvilorLib.Unity3D.Application {
 
     public void GoBack(ApplicationBase.LoadPage loadType) {
       var activePage = ActivPage();
-      if (activePage == null) {
-        return;
-      }
       var popUp = activePage.PopPopUp();
       if (popUp != null) {
         popUp.Close(popUp.OnClosed);

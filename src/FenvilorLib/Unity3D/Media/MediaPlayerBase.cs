@@ -47,8 +47,7 @@ namespace Assets.FenvilorLib.Unity3D.Media {
     }
 
     public TimeSpan GetSoundDuration(string soundFileName) {
-      var clip = LoadSound(soundFileName).clip;
-      return clip != null ? TimeSpan.FromSeconds(clip.length) : TimeSpan.Zero;
+      return TimeSpan.FromSeconds(LoadSound(soundFileName).clip.length);
     }
 
     public List<string> PlaySoundsLine(params string[] sounds) {
