@@ -13,7 +13,6 @@ namespace Player
         {
             var page = GamePage<WackMolePage>("WackMoleLayout", false, out var layout);
             page.TouchReporter = Reporter(page);
-            page.StartDelaySeconds = 6;
 
             var lamps = Go("LampsTimer", layout, 0, 660);
             page.Timer = lamps.AddComponent<LampsTimer>();
