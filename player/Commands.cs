@@ -224,10 +224,18 @@ namespace Player
             return name.EndsWith("(Clone)") ? name.Substring(0, name.Length - 7) : name;
         }
 
-        // Searched in the active page's open pop-ups (newest first), then the active page, then everything but the
-        // prefabs; active first. A clone answers to its prefab's name.
+        // NAME, or a path "Parent/Child" (consecutive parents), optionally "#k" for the k-th match. Searched in the
+        // active page's open pop-ups (newest first), then the active page, then everything but the prefabs; active
+        // first. A clone answers to its prefab's name.
         public GameObject Find(string name, bool orInactive = false)
         {
+            var index = 1;
+            var hash = name.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out index))
+            {
+                name = name.Substring(0, hash);
+            }
+            var path = name.Split('/');
             var order = new List<Transform>();
             var page = ApplicationBase.NavigationController != null ? ApplicationBase.NavigationController.ActivPage() : null;
             if (page != null)
@@ -242,9 +250,25 @@ namespace Player
             {
                 Walk(root, order);
             }
-            var matches = order.Where(t => t.name == name || t.name == name + "(Clone)").ToList();
-            var found = matches.FirstOrDefault(t => t.gameObject.activeInHierarchy) ?? (orInactive ? matches.FirstOrDefault() : null);
+            var matches = order.Distinct().Where(t => Matches(t, path)).ToList();
+            var found = matches.Where(t => t.gameObject.activeInHierarchy).Skip(index - 1).FirstOrDefault();
+            if (found == null && orInactive)
+            {
+                found = matches.Skip(index - 1).FirstOrDefault();
+            }
             return found != null ? found.gameObject : null;
+        }
+
+        private static bool Matches(Transform t, string[] path)
+        {
+            for (var i = path.Length - 1; i >= 0; i--, t = t.parent)
+            {
+                if (t == null || (t.name != path[i] && t.name != path[i] + "(Clone)"))
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         private static IEnumerable<Transform> Children(Transform t)
