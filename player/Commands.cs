@@ -14,7 +14,7 @@ namespace Player
     // click, hold and drag use finger 1.
     public class Commands
     {
-        public const float FrameTime = 1f / 30;
+        private const float FrameTime = 1f / 30;
         private const int DragFrames = 10;
 
         public readonly Scene Scene;
@@ -32,7 +32,7 @@ namespace Player
         public void Run(string line)
         {
             var words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0 || words[0].StartsWith("#"))
+            if (words.Length == 0)
             {
                 return;
             }
@@ -79,7 +79,7 @@ namespace Player
             {
                 return false;
             }
-            var go = w[0] == "show" ? Find(w[1], true) : Find(w[1], false);
+            var go = Find(w[1], w[0] == "show");
             if (go == null)
             {
                 Console.WriteLine("error: no object " + w[1]);
@@ -181,7 +181,7 @@ namespace Player
         }
 
         // Steps one frame with these touches (plus finger 0 held still while it is down), then reports.
-        public void Frame(params Touch[] touches)
+        private void Frame(params Touch[] touches)
         {
             var all = touches.ToList();
             if (_fingerDown && all.TrueForAll(t => t.fingerId != 0))
@@ -225,7 +225,8 @@ namespace Player
         }
 
         // NAME, or a path "Parent/Child" (consecutive parents), optionally "#k" for the k-th match. Searched in the
-        // active page's open pop-ups (newest first), then the active page, then everything but the prefabs; active first.
+        // active page's open pop-ups (newest first), then the active page, then everything but the prefabs; active
+        // first. A clone answers to its prefab's name.
         public GameObject Find(string name, bool orInactive = false)
         {
             var index = 1;
@@ -253,7 +254,7 @@ namespace Player
             var found = matches.Where(t => t.gameObject.activeInHierarchy).Skip(index - 1).FirstOrDefault();
             if (found == null && orInactive)
             {
-                found = matches.Where(t => !t.gameObject.activeInHierarchy).Skip(index - 1).FirstOrDefault();
+                found = matches.Skip(index - 1).FirstOrDefault();
             }
             return found != null ? found.gameObject : null;
         }
@@ -288,7 +289,7 @@ namespace Player
         }
 
         // Prints the object's state, screen point and children, then each widget on it and below it.
-        public void Show(GameObject go)
+        private void Show(GameObject go)
         {
             var p = ScreenPoint(go);
             Console.WriteLine("{0}: active {1}/{2} at {3},{4}", go.name, go.activeSelf, go.activeInHierarchy, Math.Round(p.x), Math.Round(p.y));

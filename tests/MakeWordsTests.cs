@@ -1,6 +1,6 @@
 using System;
 using System.Globalization;
-using System.IO;
+using System.Linq;
 using Assets.Scripts.Pages;
 using Assets.Scripts.Pages.MakeWords;
 using Player;
@@ -16,7 +16,7 @@ namespace Tests
         private static MakeWordsPage Open(Play play)
         {
             play.Run("wait 2", "click PlayButton", "click MakeWordsButton", "wait 2");
-            return play.Commands.Find("MakeWordsPage").GetComponent<MakeWordsPage>();
+            return Engine.Objects<MakeWordsPage>().Single();
         }
 
         private static GameObject Place(MakeWordsPage page, int i)
@@ -89,27 +89,19 @@ namespace Tests
         public void NextWrapsPastTheLastWordAndIsKeptBetweenRuns()
         {
             var words = Tasks.GetWords();
-            var data = Directory.CreateTempSubdirectory("program-test").FullName;
-            try
+            using (var play = new Play(build: "full"))
             {
-                using (var play = new Play(build: "full", data: data))
+                var page = Open(play);
+                play.Run("click PrevButton");
+                Assert.Equal(words[words.Count - 1], page.CurrentWord);
+                play.Run("click NextButton");
+                Assert.Equal(words[0], page.CurrentWord);
+                play.Run("click NextButton");
+                Assert.Equal(words[1], page.CurrentWord);
+                using (var next = new Play(build: "full", data: play.Data))
                 {
-                    var page = Open(play);
-                    play.Run("click PrevButton");
-                    Assert.Equal(words[words.Count - 1], page.CurrentWord);
-                    play.Run("click NextButton");
-                    Assert.Equal(words[0], page.CurrentWord);
-                    play.Run("click NextButton");
-                    Assert.Equal(words[1], page.CurrentWord);
+                    Assert.Equal(words[1], Open(next).CurrentWord);
                 }
-                using (var play = new Play(build: "full", data: data))
-                {
-                    Assert.Equal(words[1], Open(play).CurrentWord);
-                }
-            }
-            finally
-            {
-                Directory.Delete(data, true);
             }
         }
     }

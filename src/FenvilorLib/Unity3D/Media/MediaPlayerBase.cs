@@ -47,8 +47,7 @@ namespace Assets.FenvilorLib.Unity3D.Media {
     }
 
     public TimeSpan GetSoundDuration(string soundFileName) {
-      var clip = LoadSound(soundFileName).clip;
-      return clip != null ? TimeSpan.FromSeconds(clip.length) : TimeSpan.Zero;
+      return TimeSpan.FromSeconds(LoadSound(soundFileName).clip.length);
     }
 
     public List<string> PlaySoundsLine(params string[] sounds) {
@@ -76,9 +75,6 @@ namespace Assets.FenvilorLib.Unity3D.Media {
     }
 
     public void StopSoundsLine(List<string> line) {
-      if (line == null) {
-        return;
-      }
       foreach (var timer in _pending.Where(pair => pair.Value == line).Select(pair => pair.Key).ToList()) {
         Cancel(timer);
       }
