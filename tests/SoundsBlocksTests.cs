@@ -110,6 +110,7 @@ namespace Tests
                     output += play.Run("touch down 512 476", "touch move 300 476", "touch up 300 476", "wait 2");
                 }
                 Assert.Contains("first_letter_sound_lightbulb3", output);
+                Assert.Contains("sound: Sounds/a_1", output);
                 Assert.True(page.Cube3D.IsUnlocked());
                 Assert.Equal(new[] { "a_1", "a_2", "a_3", "a_4" }, new[] { page.Cube3D.NearFace, page.Cube3D.RightFace, page.Cube3D.FarFace, page.Cube3D.LeftFace }.Select(f => f.Name));
                 Assert.Equal("lamp_on", page.LampsManager.Lamps[0].spriteName);
@@ -128,7 +129,7 @@ namespace Tests
         }
 
         [Fact]
-        public void BuildLetterBlocksRefusesAnotherLetterAFilledFaceAndAMiss()
+        public void BuildLetterBlocksRefusesAnotherLetterAFilledFaceAMissAndAPlacedPicture()
         {
             using (var play = new Play(build: "full"))
             {
@@ -145,6 +146,22 @@ namespace Tests
                 Assert.Equal(2, page.QuestionIndex);
                 Assert.All(page.CurrentAnswers.Answers, a => Assert.Equal(a.StartPosition, (Vector2)a.transform.localPosition));
                 Assert.Contains("sound: Sounds/BuildLetterBlocks/reminder", play.Run("wait 16"));
+
+                // A placed picture is hidden: a touch at its place grabs nothing.
+                var p = Commands.ScreenPoint(page.CurrentAnswers.Answers.First(a => a.Letter == "a").gameObject);
+                var grab = "touch down " + (int)p.x + " " + (int)p.y;
+                play.Run(TurnLeft);
+                play.Run(grab, "wait 0.3", "touch move 512 476", "touch up 512 476");
+                Assert.False(page.Cube3D.RightFace.IsEmpty);
+                Assert.DoesNotContain("item_grab", play.Run(grab, "touch up " + (int)p.x + " " + (int)p.y));
+
+                // The reminder comes on a revisit too; z_1 on an en-US device is voiced once per tap (the first touch
+                // only settles the cube, the drag turns it to the near face).
+                App.AppOptions.BuildBlocks_LastUnlockedLetter = 25;
+                play.Run("click BackButton", "wait 2", "click BuildLetterBlocksButton", "wait 6", "touch down 512 476", "touch up 512 476", "wait 1");
+                play.Run("touch down 512 476", "touch move 700 476", "touch up 700 476", "wait 1");
+                Assert.Equal(1, Count(play.Run("touch down 512 476", "touch up 512 476", "wait 1"), "sound: Sounds/z_1_US"));
+                Assert.Contains("sound: Sounds/BuildLetterBlocks/reminder", play.Run("wait 30"));
             }
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (headless): colliders and their world bounds (no physics simulation).
+// Stand-in for the Unity engine (headless): colliders and their world bounds (empty while disabled or inactive; no physics simulation).
 using System;
 
 namespace UnityEngine
@@ -19,6 +19,10 @@ namespace UnityEngine
         {
             get
             {
+                if (!enabled || !gameObject.activeInHierarchy)
+                {
+                    return new Bounds();
+                }
                 var half = size * 0.5f;
                 Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
                 Vector3 max = new Vector3(float.MinValue, float.MinValue, float.MinValue);
@@ -55,6 +59,10 @@ namespace UnityEngine
         {
             get
             {
+                if (!enabled || !gameObject.activeInHierarchy)
+                {
+                    return new Bounds();
+                }
                 var scale = transform.lossyScale;
                 float r = radius * Math.Max(Math.Abs(scale.x), Math.Abs(scale.y));
                 var result = new Bounds(transform.position, new Vector3(r * 2, r * 2, 0));

@@ -536,7 +536,7 @@ namespace Assets.Scripts.Pages {
         }
 
         void CancelAllAnimations() {
-            var timers = gameObject.GetComponentsInChildren<DispatcherTimer>();
+            var timers = gameObject.GetComponentsInChildren<DispatcherTimer>().Where(t => t != _reminderTimer);
             var anim = gameObject.GetComponentsInChildren<Storyboard>();
 
             foreach(var dispatcherTimer in timers) {
@@ -562,7 +562,6 @@ namespace Assets.Scripts.Pages {
         private void VoiceVisibleItem(bool checkLastSound) {
             var visibleFace = Cube3D.GetVisibleFace();
             var soundName = visibleFace.Name;
-            _lastSoundedItem = soundName;
             if(visibleFace.IsUnlocked && !string.IsNullOrEmpty(soundName)) {
                 if(_lastSoundedItem != soundName || !checkLastSound) {
                     _lastSoundedItem = soundName;
@@ -573,7 +572,6 @@ namespace Assets.Scripts.Pages {
                     if(overrideNamesService && us_gb) {
                         soundName = soundName + "_US";
                     }
-                    _lastSoundedItem = soundName;
 
                     Application.AppMediaPlayer.PlaySound(soundName, true);
                 }
