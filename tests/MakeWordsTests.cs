@@ -46,13 +46,13 @@ namespace Tests
                 }
                 output += play.Run("wait 7");
 
-                Assert.Contains("sound: Sounds/click1\nsound: Sounds/a\n", output);
-                Assert.Contains("sound: Sounds/t\n", output);
-                Assert.Contains("make_words_victory_CORRECTED\nsound: Sounds/MakeWords/words/ant_(men)\n", output);
+                Assert.Contains("sound: Sounds/click1 (volume 80%)\nsound: Sounds/a (volume 80%)\n", output);
+                Assert.Contains("sound: Sounds/t (volume 80%)\n", output);
+                Assert.Contains("make_words_victory_CORRECTED (volume 80%)\nsound: Sounds/MakeWords/words/ant_(men) (volume 80%)\n", output);
                 Assert.Equal("Images/MakeWords/Answers/ant", page.Answer.mainTexture.name);
                 Assert.False(page.Curtan.IsClosed());
                 Assert.True(page.NextButton.activeSelf);
-                Assert.Equal("sound: Sounds/MakeWords/words/ant_(men)\n", play.Run("click Answer"));
+                Assert.Equal("sound: Sounds/MakeWords/words/ant_(men) (volume 80%)\n", play.Run("click Answer"));
             }
         }
 
@@ -81,7 +81,7 @@ namespace Tests
                 output = play.Run("touch move " + At(Place(page, 0), 40, -30), "touch up " + At(Place(page, 0), 40, -30), "wait 0.5");
                 Assert.True(piece.IsSnapped);
                 Assert.Equal(At(Place(page, 0)), At(piece.gameObject));
-                Assert.Contains("sound: Sounds/click1\nsound: Sounds/" + page.CurrentWord[0] + "\n", output);
+                Assert.Contains("sound: Sounds/click1 (volume 80%)\nsound: Sounds/" + page.CurrentWord[0] + " (volume 80%)\n", output);
             }
         }
 

@@ -54,11 +54,24 @@ namespace Tests
         {
             using (var play = new Play(build: "lite"))
             {
-                var output = play.Run("wait 1", "slide VoiceOverSlider 0.5", "slide SoundEffectsSlider 0.25", "show StartMenuLayout");
+                var output = play.Run("wait 1", "slide AmbienceSlider 0.3", "slide VoiceOverSlider 0.5", "slide SoundEffectsSlider 0.25", "show StartMenuLayout", "click PlayButton", "click BowlingButton", "wait 3");
                 Assert.Contains("VoiceOverLabel: text \"50\"", output);
                 Assert.Contains("SoundEffectsLabel: text \"25\"", output);
-                Assert.Equal(0.5f, App.AppMediaPlayer.VoiceOversVolume);
-                Assert.Equal(0.25f, App.AppMediaPlayer.SoundEffectsVolume);
+                Assert.Contains("park_ambience (volume 2%)", output);
+                Assert.Contains("sound: Sounds/Bowling/bowling_intro1 (volume 40%)", output);
+                Assert.Contains("score_window_opening_CORRECTED4 (volume 15%)", output);
+            }
+        }
+
+        [Fact]
+        public void SelectGamePagePlaysTheMusicAgainAfterAGame()
+        {
+            using (var play = new Play(build: "lite"))
+            {
+                play.Run("wait 1", "click PlayButton", "click BowlingButton", "wait 3");
+                Assert.False(Music().isPlaying);
+                Assert.Contains("main_menu_music", play.Run("key escape", "wait 2"));
+                Assert.Equal(0.35f, Music().volume, 0.01f);
             }
         }
 

@@ -26,7 +26,7 @@ namespace Tests
 
         private static int Count(string output, string line)
         {
-            return Regex.Matches(output, "^" + Regex.Escape(line) + "$", RegexOptions.Multiline).Count;
+            return Regex.Matches(output, "^" + Regex.Escape(line) + " \\(volume", RegexOptions.Multiline).Count;
         }
 
         private static void Ordered(string output, params string[] parts)

@@ -112,7 +112,7 @@ namespace Tests
                 for (var t = 0; t < 40; t++)
                 {
                     play.Commands.Wait(0.1f);
-                    heard.AddRange(play.Output().Split('\n').Where(line => line.StartsWith("sound: Sounds/test/")).Select(line => t + ":" + line.Substring(19)));
+                    heard.AddRange(play.Output().Split('\n').Where(line => line.StartsWith("sound: Sounds/test/")).Select(line => t + ":" + line.Substring(19, 1)));
                 }
                 Assert.Equal(new[] { "4:a", "16:b", "28:c" }, heard);
 

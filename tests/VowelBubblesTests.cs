@@ -89,7 +89,7 @@ namespace Tests
                 Assert.Contains("Tens: sprite 1", output);
                 Assert.Contains("Units: sprite 2", output);
                 Assert.True(play.Scene.Application.FireworksManager.RealFireworks.Any(f => f.enableEmission));
-                Assert.EndsWith("page: SelectGamePage", output.Trim());
+                Assert.EndsWith("page: SelectGamePage\nsound: Sounds/Sound effects/main_menu_+_all/main_menu_music (volume 0%)", output.Trim());
             }
         }
 

@@ -61,6 +61,7 @@ namespace Assets.Scripts
 
         public void SetAmbienceVolume(float volume)
         {
+            _parkAmbience.volume = ParkAmbienceVolume * volume;
         }
 
         public void SetVoiceOversVolume(float volume)
@@ -79,7 +80,7 @@ namespace Assets.Scripts
 
             if (audioSource.clip != _parkAmbience.clip && audioSource.clip != _backgroundMusic.clip)
             {
-                audioSource.volume = VoicesVolume;
+                audioSource.volume = VoicesVolume * VoiceOversVolume;
             }
 
             return audioSource;
@@ -302,7 +303,7 @@ namespace Assets.Scripts
 
             if (audioSource.clip != _parkAmbience.clip && audioSource.clip != _backgroundMusic.clip)
             {
-                audioSource.volume = EffectsVolume;
+                audioSource.volume = EffectsVolume * SoundEffectsVolume;
             }
 
             return audioSource;
@@ -342,6 +343,7 @@ namespace Assets.Scripts
 
                 var audioSource = NameSoundEffectMap[soundFileName];
                 audioSource.loop = isLooped;
+                audioSource.volume = EffectsVolume * SoundEffectsVolume;
                 audioSource.Play();
             }
         }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (headless): AudioClip and AudioSource (Play prints `sound: <resource path>`; playing lasts the clip's length).
+// Stand-in for the Unity engine (headless): AudioClip and AudioSource (Play prints `sound: <resource path> (volume <percent>%)`; playing lasts the clip's length).
 using System;
 
 namespace UnityEngine
@@ -38,7 +38,7 @@ namespace UnityEngine
             }
             _playing = true;
             _startTime = Time.unscaledTime;
-            Console.WriteLine("sound: " + clip.name);
+            Console.WriteLine("sound: " + clip.name + " (volume " + Math.Round(volume * 100) + "%)");
         }
 
         public void Stop()

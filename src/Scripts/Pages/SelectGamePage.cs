@@ -27,6 +27,10 @@ namespace Assets.Scripts.Pages
             base.OnNavigatedToCompleted();
           
 			Application.AppMediaPlayer.StopParkAmbience();
+			if (Application.AppOptions.PlayBackgroundSound)
+			{
+				Application.AppMediaPlayer.PlayBackgroundMusic();
+			}
 			Application.AppMediaPlayer.BackgroundMusicMakeLoud();
         }
 
