@@ -303,7 +303,7 @@ namespace Assets.Scripts
 
             if (audioSource.clip != _parkAmbience.clip && audioSource.clip != _backgroundMusic.clip)
             {
-                audioSource.volume = EffectsVolume * SoundEffectsVolume;
+                audioSource.volume = EffectsVolume;
             }
 
             return audioSource;
