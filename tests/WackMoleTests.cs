@@ -88,7 +88,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TimeGameCountsOnlyTheAskedLetter()
+        public void TimeGameCountsOnlyTheAskedLetterOncePerMole()
         {
             using (var play = new Play())
             {
@@ -100,6 +100,8 @@ namespace Tests
                 var asked = WaitForMole(play, l => l == letter);
                 Run(play, "click " + asked.name);
                 Assert.Equal("Light_Correct", asked.Light.spriteName);
+                Assert.Equal("1", Page(play).MiddleLabel.text);
+                Run(play, "click " + asked.name);
                 Assert.Equal("1", Page(play).MiddleLabel.text);
             }
         }
@@ -133,7 +135,7 @@ namespace Tests
         }
 
         [Fact]
-        public void WordGameMovesOnOnlyOnTheMissingLetter()
+        public void WordGameMovesOnOnlyOnTheMissingLetterAndFallsSilentWhenLeft()
         {
             using (var play = new Play())
             {
@@ -152,6 +154,10 @@ namespace Tests
                 Run(play, "wait 4");
                 Assert.Equal(1, page.HelmetProgress.CountEnabledHelmets());
                 Assert.NotEqual(word, page.PrefixLabel.text + page.SuffixLabel.text);
+                // Left while the next word is said: silent, and the next visit starts with no mole up.
+                Assert.DoesNotContain("sound:", Run(play, "click HomeButton", "wait 10"));
+                Assert.Contains("sound: Sounds/WackMole/letter_", Run(play, "click PlayButton", "wait 1", "click WackMoleButton", "wait 5"));
+                Assert.DoesNotContain(page.Moles, m => m.IsActive);
             }
         }
     }

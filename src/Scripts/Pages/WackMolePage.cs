@@ -83,6 +83,9 @@ namespace Assets.Scripts.Pages
             HideMoles(null);
             _game.Exit();
             Timer.StopTimer();
+            Application.AppMediaPlayer.StopAllSounds();
+            Application.AppMediaPlayer.StopAllSoundEffects();
+            Application.AppMediaPlayer.Finalize();
         }
 
         private void Play(WackMoleGameBase game)
@@ -121,7 +124,7 @@ namespace Assets.Scripts.Pages
         private void OnTouch(object sender, List<Pointer> pointers)
         {
             var points = pointers.Where(p => p.Action == PointerActionEnum.Down).Select(p => UICamera.mainCamera.ScreenToWorldPoint(p.Position)).ToList();
-            var mole = Moles.FirstOrDefault(m => m.IsActive && m.IsPressed(points));
+            var mole = Moles.FirstOrDefault(m => m.IsActive && !m.Light.gameObject.activeSelf && m.IsPressed(points));
             if (mole != null && _molesTimer.IsEnabled)
             {
                 _game.OnTap(mole);
