@@ -100,10 +100,11 @@ namespace Player
         }
 
         // A simple image pop-up: Yes is child-locked (callers cast it to UIButtonLockable), Cancel and Later are plain.
+        // Its panel sits above the pages at the depth the code gives text pop-ups, as the scene's prefab would.
         private GameObject SimpleImagePopUpPrefab(string name, string foreground, bool later)
         {
             var root = Go(name, Prefabs);
-            root.AddComponent<UIPanel>();
+            root.AddComponent<UIPanel>().depth = 40;
             var popUp = root.AddComponent<SimpleImagePopUp>();
             popUp.Background = Dimmer(root);
             var widget = Go("PopUpWidget", root);

@@ -14,6 +14,7 @@ namespace Player
         public List<string> InstalledApps; // --installed-apps a,b / DEVICE_INSTALLED_APPS (null: the device's default)
         public string Language;           // --language / DEVICE_LANGUAGE (null: "en")
         public string Country;            // --country / DEVICE_COUNTRY (null: "US")
+        public string NewsUrl;            // --news-url / PLAYER_NEWS_URL: the news document's address (null: no news)
 
         public static Settings Read(string[] args)
         {
@@ -22,7 +23,7 @@ namespace Player
             {
                 if (!args[i].StartsWith("--") || i + 1 >= args.Length)
                 {
-                    throw new ArgumentException("usage: Player [--build NAME] [--screen WxH] [--data DIR] [--installed-apps ID,ID] [--language LL] [--country CC]");
+                    throw new ArgumentException("usage: Player [--build NAME] [--screen WxH] [--data DIR] [--installed-apps ID,ID] [--language LL] [--country CC] [--news-url URL]");
                 }
                 values[args[i].Substring(2)] = args[++i];
             }
@@ -37,7 +38,8 @@ namespace Player
                 Build = get("build", "PLAYER_BUILD"),
                 DataPath = get("data", "UNITY_PERSISTENT_DATA_PATH"),
                 Language = get("language", "DEVICE_LANGUAGE"),
-                Country = get("country", "DEVICE_COUNTRY")
+                Country = get("country", "DEVICE_COUNTRY"),
+                NewsUrl = get("news-url", "PLAYER_NEWS_URL")
             };
             var apps = get("installed-apps", "DEVICE_INSTALLED_APPS");
             if (apps != null)

@@ -18,12 +18,12 @@ namespace Tests
         private readonly TextWriter _console = Console.Out;
         private readonly StringWriter _out = new StringWriter();
 
-        public Play(string build = null, string data = null, List<string> installedApps = null, string language = null, string country = null)
+        public Play(string build = null, string data = null, List<string> installedApps = null, string language = null, string country = null, string newsUrl = null)
         {
             _ownData = data == null;
             Data = data ?? Directory.CreateTempSubdirectory("program-test").FullName;
             Console.SetOut(_out);
-            Commands = new Commands(Scene.Build(new Settings { Build = build, DataPath = Data, InstalledApps = installedApps, Language = language, Country = country }));
+            Commands = new Commands(Scene.Build(new Settings { Build = build, DataPath = Data, InstalledApps = installedApps, Language = language, Country = country, NewsUrl = newsUrl }));
         }
 
         public Scene Scene

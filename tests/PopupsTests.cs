@@ -23,9 +23,15 @@ namespace Tests
 
         public void Dispose()
         {
+            ResetNews();
+            Directory.Delete(_data, true);
+        }
+
+        // The news singleton as a new process has it.
+        private static void ResetNews()
+        {
             NewsHelper.Instance.Notification = null;
             NewsHelper.Instance.IsFetched = NewsHelper.Instance.IsShowed = false;
-            Directory.Delete(_data, true);
         }
 
         private static string TestData([CallerFilePath] string file = "")
@@ -162,18 +168,33 @@ namespace Tests
         }
 
         [Fact]
-        public void TextNewsShowsOnceThroughTheQueueAndOkOpensItsUrl()
+        public void TextNewsFromItsAddressShowsOnceThroughTheStartUpQueueAndOkOpensItsUrl()
         {
-            var news = new TextNotification(Json("{'id':'n1','type':'text','data':{'title':'News','text':'New game',"
-                + "'ok_button':{'text':'Open','action':'https://example.com/news'},'cancel_button':{'text':'Close'}}}"));
-            NewsHelper.Instance.Notification = news;
-            NewsHelper.Instance.IsFetched = true;
-            var output = Start(null, null, "wait 1", "show Title", "hold OkButton 3", "wait 1");
-            Assert.Contains("text \"News\"", output);
-            Assert.Contains("flurry: Notification n1 was accepted", output);
-            Assert.Contains("url: https://example.com/news", output);
-            Assert.True(news.IsShown());
-            Assert.DoesNotContain("popup:", Start(null, null, "wait 1"));
+            var path = Path.Combine(_data, "news.json");
+            File.WriteAllText(path, ("{'id':'n1','type':'text','data':{'title':'News','text':'New game',"
+                + "'ok_button':{'text':'Open','action':'https://example.com/news'},'cancel_button':{'text':'Close'}}}").Replace('\'', '"'));
+            var url = new Uri(path).AbsoluteUri;
+            using (var play = new Play(data: _data, newsUrl: url))
+            {
+                var output = play.Run("wait 1", "show Title", "hold OkButton 3", "wait 1");
+                Assert.Contains("popup: TextPopUp", output);
+                Assert.Contains("text \"News\"", output);
+                Assert.Contains("url: https://example.com/news", output);
+            }
+            ResetNews();
+            using (var play = new Play(data: _data, newsUrl: url))
+            {
+                Assert.DoesNotContain("popup:", play.Run("wait 1"));
+            }
+        }
+
+        [Fact]
+        public void RatePromptKeepsATouchOnThePlayButtonUnderItOffThePage()
+        {
+            Starts(null, 3);
+            var output = Start(null, null, "wait 1", "touch down 512 434", "touch up 512 434", "wait 1");
+            Assert.Contains("popup: RateUsPopUp", output);
+            Assert.DoesNotContain("page: SelectGamePage", output);
         }
 
         [Fact]

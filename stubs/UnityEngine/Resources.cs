@@ -187,6 +187,11 @@ namespace UnityEngine
             get { return _download.IsFaulted ? _download.Exception.GetBaseException().Message : _download.IsCanceled ? "canceled" : null; }
         }
 
+        public string text
+        {
+            get { return _download.IsCompletedSuccessfully ? Encoding.UTF8.GetString(_download.Result) : ""; }
+        }
+
         public Texture2D texture
         {
             get
@@ -204,9 +209,10 @@ namespace UnityEngine
         private static async Task<byte[]> Download(string url)
         {
             var uri = new Uri(url);
+            // A local file is read at once (by the next frame, as on a device); frames here take no real time.
             if (uri.IsFile)
             {
-                return await File.ReadAllBytesAsync(uri.LocalPath);
+                return File.ReadAllBytes(uri.LocalPath);
             }
             using (var client = new HttpClient())
             {

@@ -1,9 +1,10 @@
 /*
  * Base of the game's Application component: the shared statics (options, media player, navigation),
  * the build settings and the prefabs the player wires. Awake counts the launch; Start shows the start
- * page and queues the start-up pop-ups, which are shown on the first Update. Escape goes back while
- * BackNavigationByEscape is on; back at the root offers a promotion, else quits. ReturnFromStoreAction
- * runs once when the app resumes.
+ * page, starts fetching the news from NewsUrl when set, and queues the start-up pop-ups, which are
+ * shown on the first Update once that fetch has ended (at once without NewsUrl). Escape goes back
+ * while BackNavigationByEscape is on; back at the root offers a promotion, else quits.
+ * ReturnFromStoreAction runs once when the app resumes.
  */
 using System;
 using System.Collections;
@@ -48,6 +49,7 @@ namespace Assets.FenvilorLib.Unity3D.Application {
     public List<string> Promos;
     public LoadPage LoadTypeBase;
     public bool BackNavigationByEscape = true;
+    public string NewsUrl;
     public Action ReturnFromStoreAction;
 
     private readonly NotifyManager _notifyManager = new NotifyManager();
@@ -77,10 +79,13 @@ namespace Assets.FenvilorLib.Unity3D.Application {
         _notifyManager.Notifies.Add(new CheckForFullHelper { Priority = 4, Status = NotifyStatus.Required });
       }
       _notifyManager.Init();
+      if (!string.IsNullOrEmpty(NewsUrl)) {
+        StartCoroutine(NewsHelper.Instance.FetchNotification(NewsUrl, this));
+      }
     }
 
     private void Update() {
-      if (!_popUpsShown) {
+      if (!_popUpsShown && (string.IsNullOrEmpty(NewsUrl) || NewsHelper.Instance.IsFetched)) {
         _popUpsShown = true;
         _notifyManager.ShowPopUps();
       }

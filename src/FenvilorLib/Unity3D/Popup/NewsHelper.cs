@@ -1,7 +1,9 @@
 /*
- * Singleton helper for one news notification shown on the start page. FetchBackgroundImage sets
- * IsFetched once the load finishes, even if it failed. NeedShowPopUp holds only after that, before
- * any show, and while a Notification is set. ShowNotification shows it and relays its close
+ * Singleton helper for one news notification shown on the start page. FetchNotification loads one
+ * JSON notification ("type" text or image) from a URL and keeps it unless already shown; it sets
+ * IsFetched once the load ends, but for an image notification FetchBackgroundImage sets it once the
+ * background load finishes, even if it failed. NeedShowPopUp holds only after that, before any
+ * show, and while a Notification is set. ShowNotification shows it and relays its close
  * through PopUpClosedEvent so NotifyManager can continue.
  */
 using System.Collections;
@@ -22,7 +24,23 @@ namespace Assets.FenvilorLib.Unity3D.Popup {
     public bool IsFetched;
 
     public IEnumerator FetchNotification(string url, Application.ApplicationBase applicationBase) {
-      yield return null;
+      Debug.Log("News: Fetching notification from " + url);
+      var www = new WWW(url);
+      yield return www;
+      var json = string.IsNullOrEmpty(www.error) ? Boomlagoon.JSON.JSONObject.Parse(www.text) : null;
+      if (json != null) {
+        var type = json.GetString("type");
+        var notification = type == "text" ? new TextNotification(json) : type == "image" ? (NotificationBase)new ImageNotification(json) : null;
+        if (notification != null && !notification.IsShown()) {
+          Notification = notification;
+          var image = notification as ImageNotification;
+          if (image != null) {
+            FetchBackgroundImage(image, applicationBase);
+            yield break;
+          }
+        }
+      }
+      IsFetched = true;
     }
 
     public void FetchBackgroundImage(ImageNotification notification, Application.ApplicationBase applicationBase) {
