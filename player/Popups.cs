@@ -47,7 +47,7 @@ namespace Player
         private GameObject TextPopUpPrefab(string name, bool input)
         {
             var root = Go(name, Prefabs);
-            root.AddComponent<UIPanel>();
+            root.AddComponent<UIPanel>().depth = 40;
             var popUp = input ? root.AddComponent<InputPopUp>() : root.AddComponent<TextPopUp>();
             popUp.Background = Dimmer(root);
             var widget = Go("PopUpWidget", root);

@@ -176,8 +176,9 @@ namespace Tests
             var url = new Uri(path).AbsoluteUri;
             using (var play = new Play(data: _data, newsUrl: url))
             {
-                var output = play.Run("wait 1", "show Title", "hold OkButton 3", "wait 1");
+                var output = play.Run("wait 1", "show Title", "touch down 512 434", "touch up 512 434", "hold OkButton 3", "wait 1");
                 Assert.Contains("popup: TextPopUp", output);
+                Assert.DoesNotContain("page: SelectGamePage", output);
                 Assert.Contains("text \"News\"", output);
                 Assert.Contains("url: https://example.com/news", output);
             }
