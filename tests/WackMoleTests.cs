@@ -154,8 +154,11 @@ namespace Tests
                 Run(play, "wait 4");
                 Assert.Equal(1, page.HelmetProgress.CountEnabledHelmets());
                 Assert.NotEqual(word, page.PrefixLabel.text + page.SuffixLabel.text);
-                // Left while the next word is said: silent, and the next visit starts with no mole up.
-                Assert.DoesNotContain("sound:", Run(play, "click HomeButton", "wait 10"));
+                // Left while the next word is said: the game falls silent, the menu music (stopped on entry) starts again,
+                // and the next visit starts with no mole up.
+                var left = Run(play, "click HomeButton", "wait 10");
+                Assert.DoesNotContain("Sounds/WackMole", left);
+                Assert.Contains("main_menu_music", left);
                 Assert.Contains("sound: Sounds/WackMole/letter_", Run(play, "click PlayButton", "wait 1", "click WackMoleButton", "wait 5"));
                 Assert.DoesNotContain(page.Moles, m => m.IsActive);
             }

@@ -74,6 +74,7 @@ namespace Assets.Scripts.Pages
         {
             base.OnNavigatedTo(arg);
             Play(_timeGame);
+            Application.AppMediaPlayer.BackgroundMusicMakeQuietAndStop();
         }
 
         public override void OnNavigatedFrom()
