@@ -142,9 +142,14 @@ namespace Tests
                 var down = Down(page);
                 Assert.Equal(page.Cabins.Min(c => c.transform.localPosition.y), down.transform.localPosition.y);
 
-                // No right answer: the instruction repeats every 15 s, three times at most.
+                // No right answer: the instruction repeats every 15 s, three times at most, and the hand taps a kid
+                // with the missing letter, even when other kids come first.
+                var answers = page.Kids.Where(k => k.Letter == down.CorrectLetter).ToList();
+                page.Kids.RemoveAll(answers.Contains);
+                page.Kids.AddRange(answers);
                 var output = play.Run("wait 60");
                 Assert.Equal(3, output.Split("FerrisWheel_Repeat_Instruction").Length - 1);
+                Assert.Contains(answers, k => Vector2.Distance(k.Label.transform.position, page.HintHand.transform.position) < 0.001f);
 
                 var wrong = page.Kids.First(k => k.Letter != down.CorrectLetter);
                 output = play.Run("click " + wrong.name, "wait 1");

@@ -162,9 +162,15 @@ namespace Tests
                 var output = play.Run(down, "wait 0.1", "show Seconds", "wait 0.8", "show Seconds");
                 Assert.Contains("Seconds: sprite 3", output);
                 Assert.Contains("Seconds: sprite 2", output);
-                output = play.Run("wait 3.5", "show ChildLockBanner", string.Format("touch up {0} {1}", (int)p.x, (int)p.y), "wait 1");
+                var up = string.Format("touch up {0} {1}", (int)p.x, (int)p.y);
+                output = play.Run("wait 3.5", "show ChildLockBanner", up, "wait 1");
                 Assert.Equal(1, output.Split("device: RateThisApp").Length - 1);
                 Assert.Contains("error: no object ChildLockBanner", output);
+
+                // Pressed again while it still shrinks back: once the hold acts, the button has its own size again.
+                output = play.Run(down, "wait 0.2", up, down, "wait 2.5", up, "wait 4");
+                Assert.Contains("device: RateThisApp", output);
+                Assert.Equal(1f, play.Commands.Find("RateUsButton").transform.localScale.x);
             }
         }
 

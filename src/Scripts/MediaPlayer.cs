@@ -114,6 +114,7 @@ namespace Assets.Scripts
             if (_soundLineTimer != null)
             {
                 UnityEngine.Object.Destroy(_soundLineTimer);
+                _dispatcherTimers.Remove(_soundLineTimer);
             }
             _soundLineTimer = _root.AddComponent<DispatcherTimer>();
             _dispatcherTimers.Add(_soundLineTimer);
@@ -253,11 +254,19 @@ namespace Assets.Scripts
         {
             if (!Application.AppOptions.PlayBackgroundSound)
             {
+                if (onComplete != null)
+                {
+                    onComplete();
+                }
                 return;
             }
 
             if (Mathf.Abs(_backgroundMusic.volume - targetValue) < 0.01f)
             {
+                if (onComplete != null)
+                {
+                    onComplete();
+                }
                 return;
             }
 

@@ -95,6 +95,8 @@ namespace UnityEngine
             }
         }
 
+        public Transform root { get { return ReferenceEquals(_parent, null) ? this : _parent.root; } }
+
         public int childCount { get { return children.Count; } }
 
         public Transform GetChild(int index)

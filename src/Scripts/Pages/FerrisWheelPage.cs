@@ -133,7 +133,7 @@ namespace Assets.Scripts.Pages
                                {
                                    PlayIntro(true);
 
-                                   var kid = Kids.First(k => k.IsActive);
+                                   var kid = Kids.First(k => k.IsActive && k.Letter == _downCabin.CorrectLetter);
                                    HintHand.ShowTapHint(kid.Label.transform.position,
                                                         kid.Label.transform.position,
                                                         TimeSpan.FromSeconds(1.5),

@@ -272,7 +272,7 @@ namespace Assets.Scripts.Pages
         {
             if (Curtan.IsClosed())
             {
-                Answer.LoadTexture("Images/MakeWords/Answers/" + CurrentWord);
+                Answer.LoadTexture("Images/MakeWords/Answers/" + _allWords[_indexCurrentWord]);
             }
 
             ShowNextPrevButtons();

@@ -64,8 +64,11 @@ namespace Assets.FenvilorLib.Unity3D.ChildLock
 
         public override void Show(UIButtonLockable button)
         {
+            if (_currentButton != button)
+            {
+                _initScaleOfButton = button.transform.localScale;
+            }
             _currentButton = button;
-            _initScaleOfButton = button.transform.localScale;
 
             DrawBanner(button);
             StartCountdownSeconds();
@@ -134,6 +137,10 @@ namespace Assets.FenvilorLib.Unity3D.ChildLock
 
         private void StartCountdownSeconds()
         {
+            if (_countdownTimer)
+            {
+                StopCountdownSeconds();
+            }
             SetSeconds(3);
             SetSuffix(3);
 

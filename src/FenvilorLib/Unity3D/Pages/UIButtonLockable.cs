@@ -41,13 +41,13 @@ namespace Assets.FenvilorLib.Unity3D.Pages {
         GameObject gObj = gameObject;
         PageBase pageBase;
         // Walks up the parents to the nearest PageBase; reaching the root without finding one
-        // returns before the timer is created.
+        // puts the banner under the root.
         do {
           gObj = gObj.transform.parent != null ? gObj.transform.parent.gameObject : null;
-          if (gObj == null) return;
+          if (gObj == null) break;
           pageBase = gObj.GetComponent<PageBase>();
         } while (pageBase == null);
-        ChildLockParentPanel = pageBase.gameObject;
+        ChildLockParentPanel = gObj ?? transform.root.gameObject;
       }
       _unlockTimer = gameObject.GetComponent<DispatcherTimer>() ?? gameObject.AddComponent<DispatcherTimer>();
       _unlockTimer.Interval = new TimeSpan(0, 0, 0, 0, UnlockHoldMilliseconds);

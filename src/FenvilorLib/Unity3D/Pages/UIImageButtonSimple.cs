@@ -30,6 +30,8 @@ namespace Assets.FenvilorLib.Unity3D.Pages {
       // An empty NormalSpriteName keeps the sprite that was set in the editor.
       if (!string.IsNullOrEmpty(NormalSpriteName)) {
         TargetUiSprite.spriteName = NormalSpriteName;
+      } else {
+        NormalSpriteName = TargetUiSprite.spriteName;
       }
     }
 

@@ -45,9 +45,8 @@ namespace Assets.FenvilorLib.Unity3D.Popup {
         var storyboard = gameObject.AddComponent<Storyboard>();
         storyboard.Children.Add(popUpAnimation);
         storyboard.Begin();
-
-        base.Awake();
       }
+      base.Awake();
     }
 
     private void ConfigureButton(GameObject button, float buttonWidth, float buttonHeight) {

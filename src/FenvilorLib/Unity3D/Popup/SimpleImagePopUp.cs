@@ -34,9 +34,8 @@ namespace Assets.FenvilorLib.Unity3D.Popup {
         var storyboard = gameObject.AddComponent<Storyboard>();
         storyboard.Children.Add(popUpAnimation);
         storyboard.Begin();
-
-        base.Awake();
       }
+      base.Awake();
     }
     
     public override void Close(Action onComplete = null) {

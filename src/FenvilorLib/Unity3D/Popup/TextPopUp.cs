@@ -60,10 +60,11 @@ namespace Assets.FenvilorLib.Unity3D.Popup
         public float TitleFontSize
         {
             get { return _titleFontSize; }
-            // Only stores the value. The title label picks it up the next time
-            // CalculateAndSetFontSizes runs, which happens in Awake and in the other font-size
-            // setters.
-            set { _titleFontSize = value; }
+            set
+            {
+                _titleFontSize = value;
+                CalculateAndSetFontSizes();
+            }
         }
 
         public float MessageFontSize

@@ -54,7 +54,7 @@ namespace Assets.Scripts.Pages.IdentifyVowel
 
             _fallAnimation.Tick += (sender, args) =>
             {
-                if (CurrentSpriteIndex == 0)
+                if (CurrentSpriteIndex == MinSpriteIndex)
                 {
                     _fallAnimation.Interval = TimeSpan.FromMilliseconds(60);
                 }

@@ -33,6 +33,10 @@ namespace Assets.Scripts.Pages.MakeWords
         {
             if (IsClosed())
             {
+                if(callback != null)
+                {
+                    callback.Invoke();
+                }
                 return;
             }
             Animate(ClosedYPosition, callback, true);
@@ -42,6 +46,7 @@ namespace Assets.Scripts.Pages.MakeWords
         public void OpenAnimation(System.Action callback)
         {
             Application.AppMediaPlayer.PlaySoundEffect("first_letter_sound/first_letter_sound_curtain_raise_CORRECTED2", false);
+            _isClosed = false;
             Animate(OpenedYPosition, callback, false);
         }
 
