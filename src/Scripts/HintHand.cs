@@ -61,7 +61,7 @@ namespace Assets.Scripts
             TimeSpan duration, TimeSpan showHandAfter)
         {
             transform.position = initialPosition;
-            var deltaPosition = (Vector2) initialPosition - (Vector2) targetObject.transform.position;
+            var deltaPosition = initialPosition - (Vector2) targetObject.transform.position;
 
             Show(true);
             OnHandShowed();

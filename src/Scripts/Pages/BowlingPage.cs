@@ -73,7 +73,7 @@ namespace Assets.Scripts.Pages
         private void InitRound()
         {
             DisplayCount = 0;
-            GameDisplay.spriteName = ((DisplayCount % 10)).ToString();
+            GameDisplay.spriteName = (DisplayCount % 10).ToString();
             PrepareTasks();
             InitCards();
         }
@@ -132,7 +132,7 @@ namespace Assets.Scripts.Pages
             if (ActivePointerId == null)
                 return;
 
-            var activePointer = pointers.FirstOrDefault(p => p.Id == ActivePointerId.GetValueOrDefault() && ActivePointerId != null);
+            var activePointer = pointers.FirstOrDefault(p => p.Id == ActivePointerId);
             if (activePointer == null)
             {
                 ActivePointerId = null;
@@ -259,7 +259,7 @@ namespace Assets.Scripts.Pages
                 CurrentCard.GoAwayAnimation(new Vector2(1200, 0),
                     () =>
                     {
-                        GameDisplay.spriteName = ((DisplayCount % 10)).ToString();
+                        GameDisplay.spriteName = (DisplayCount % 10).ToString();
                         if (DisplayCount >= 6)
                         {
                             ((Application)ApplicationBase.Current).ShowRewards(true);

@@ -62,7 +62,7 @@ namespace Assets.Scripts.Pages {
         protected override void Awake() {
             base.Awake();
             _allLetters = new List<string>();
-            for(int i = 97 /*a*/; i <= 122 /*z*/; i++) {
+            for(int i = 'a'; i <= 'z'; i++) {
                 _allLetters.Add(((char)i).ToString());
             }
             InitRepeatNextButtonHintHand();

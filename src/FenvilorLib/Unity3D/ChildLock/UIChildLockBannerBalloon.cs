@@ -283,8 +283,8 @@ namespace Assets.FenvilorLib.Unity3D.ChildLock
             {
                 _scalingStoryboard.Stop();
             }
-            UnityEngine.Object.Destroy(_scalingStoryboard);
-            UnityEngine.Object.Destroy(gameObject);
+            Destroy(_scalingStoryboard);
+            Destroy(gameObject);
         }
 
         private void CreateHideAnimation()

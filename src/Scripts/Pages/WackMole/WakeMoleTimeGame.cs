@@ -29,7 +29,7 @@ namespace Assets.Scripts.Pages.WackMole
             if (_incorrectLetters == null)
             {
                 _incorrectLetters = new List<char>();
-                for (int i = 97; i <= 122; i++)
+                for (int i = 'a'; i <= 'z'; i++)
                 {
                     if (!_correctLetters.Contains((char)i))
                     {

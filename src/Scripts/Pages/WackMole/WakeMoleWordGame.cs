@@ -46,7 +46,7 @@ namespace Assets.Scripts.Pages.WackMole
             HelmetProgress.Show();
             HelmetProgress.UpdateHelmetsState(0);
             _allLetters.Clear();
-            for (int i = 97; i <= 122; i++)
+            for (int i = 'a'; i <= 'z'; i++)
             {
                 _allLetters.Add((char)i);
             }
