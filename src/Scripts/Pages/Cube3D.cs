@@ -27,8 +27,7 @@ namespace Assets.Scripts.Pages
 
         private int GetAngleY()
         {
-            var rotataitonAngle = Table.transform;
-            var degress = (int)rotataitonAngle.localEulerAngles.y;
+            var degress = (int)Table.transform.localEulerAngles.y;
 
             if (degress < 0) degress += 360; 
             degress = (int)NormalizeAngle(degress, 90);
@@ -42,8 +41,7 @@ namespace Assets.Scripts.Pages
             var remainderAbs = Math.Abs(remainder);
             var normalizeDelta = remainderAbs < normalizeBy / 2.0 ? (-remainderAbs) : normalizeBy - remainderAbs;
 
-            var normItterat = rotateAngle + normalizeDelta * remainder.CompareTo(-remainder);
-            return normItterat;
+            return rotateAngle + normalizeDelta * remainder.CompareTo(-remainder);
         }
 
         public void Animate(Action callback)

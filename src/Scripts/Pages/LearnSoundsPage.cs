@@ -204,7 +204,6 @@ namespace Assets.Scripts.Pages
             Application.AppMediaPlayer.PlaySoundEffect("learn_letter_sounds/learn_letter_sounds_baloon_appear2", false);
 
             var transforms = baloons.Select(b => b.transform).ToList();
-            float scaleCoef;
 
             var animation = new DoubleAnimation
                                 {
@@ -214,9 +213,9 @@ namespace Assets.Scripts.Pages
                                     EasingFunction = new BackEase { EasingMode = EasingMode.EaseOut },
                                 };
 
-            animation.Tick += val =>
+            animation.Tick += value =>
                 {
-                    scaleCoef = (float)val;
+                    var scaleCoef = (float)value;
 
                     foreach (var transform in transforms)
                     {

@@ -224,9 +224,7 @@ namespace Assets.FenvilorLib.Unity3D.Popup
             // leaving x unchanged.
             if (AnimateOpenClose)
             {
-                var t = PopUpWidget.transform;
-                var p = PopUpWidget.transform.localPosition;
-                t.localPosition = new Vector3(p.x, Screen.height);
+                PopUpWidget.transform.localPosition = new Vector3(PopUpWidget.transform.localPosition.x, Screen.height);
                 var animation = new DoubleAnimation
                 {
                     Duration = TimeSpan.FromSeconds(1),
