@@ -225,8 +225,8 @@ namespace Assets.Scripts.Pages
 
             if (targetPosition != null)
             {
-                var delta = swipeDirection.magnitude / (Time.timeSinceLevelLoad - StartTimeManipulation);
-                MoveBallToPosition(targetPosition, 100f / delta);
+                var swipeSpeed = swipeDirection.magnitude / (Time.timeSinceLevelLoad - StartTimeManipulation);
+                MoveBallToPosition(targetPosition, 100f / swipeSpeed);
             }
         }
 

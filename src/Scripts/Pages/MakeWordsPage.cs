@@ -135,9 +135,9 @@ namespace Assets.Scripts.Pages
         {
             if (_activePiece == null)
             {
-                var unsnappedPointers = pointers.Where(p => p.Action == PointerActionEnum.Down || p.Action == PointerActionEnum.Move);
+                var pressedPointers = pointers.Where(p => p.Action == PointerActionEnum.Down || p.Action == PointerActionEnum.Move);
 
-                foreach (var pointer in unsnappedPointers)
+                foreach (var pointer in pressedPointers)
                 {
                     Vector2 scaledPosition = GetScaledCentredPosition(pointer);
 

@@ -38,18 +38,18 @@ namespace Assets.FenvilorLib.Unity3D.RateApplication
             // Set before the prompt appears, so a prompt closed without any button press also
             // counts as shown.
             _options.MbRateWasShowed = true;
-               var inputPopUp = ApplicationBase.NavigationController.ActivPage()
+               var popUp = ApplicationBase.NavigationController.ActivPage()
                 .CreateSimpleImagePopUp(ApplicationBase.Current.RateUsPrefab);
 
 
-            inputPopUp.ClosedEvent += () =>
+            popUp.ClosedEvent += () =>
             {
                 
                 UnloadResources();
                 OnPopUpClosedEvent();
                 
             };
-            var okButton = (UIButtonLockable)inputPopUp.YesButton;
+            var okButton = (UIButtonLockable)popUp.YesButton;
             okButton.Click +=
                 (sender, args) =>
                 {
@@ -59,7 +59,7 @@ namespace Assets.FenvilorLib.Unity3D.RateApplication
                 };
             // Later clears the flag, so NeedShowPopUp becomes true again on a later check while
             // the launch count stays above three.
-            inputPopUp.LaterButton.Click +=
+            popUp.LaterButton.Click +=
                 (sender, args) =>
                 {
                     ApplicationBase.NavigationController.GoBack();
@@ -67,7 +67,7 @@ namespace Assets.FenvilorLib.Unity3D.RateApplication
                 };
 
            
-	        inputPopUp.CancelButton.Click+=(sender, args) =>
+	        popUp.CancelButton.Click+=(sender, args) =>
 	        {
                 ApplicationBase.NavigationController.GoBack();
                 _options.MbRateWasShowed = true;

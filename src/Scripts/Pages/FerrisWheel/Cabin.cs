@@ -81,14 +81,14 @@ namespace Assets.Scripts.Pages.FerrisWheel
                 Destroy(_textAnimation);
             }
             _textAnimation = gameObject.AddComponent<Storyboard>();
-            var onetyTime = TimeSpan.FromMilliseconds(700);
+            var blinkDuration = TimeSpan.FromMilliseconds(700);
 
             var enlarge = new DoubleAnimation
                           {
                               AutoReverse = true,
                               From = 1.0f,
                               To = 1.5f,
-                              Duration = onetyTime
+                              Duration = blinkDuration
                           };
 
             enlarge.Tick += s =>
@@ -103,7 +103,7 @@ namespace Assets.Scripts.Pages.FerrisWheel
                                  AutoReverse = true,
                                  From = Color.black,
                                  To = Color.blue,
-                                 Duration = onetyTime
+                                 Duration = blinkDuration
                              };
 
             colorBlink.Tick += value =>

@@ -103,13 +103,13 @@ namespace Assets.Scripts.Pages.MakeWords
 
         public bool IsNearly(Vector2 position)
         {
-            Vector3 snapPosition = transform.localPosition;
+            Vector3 piecePosition = transform.localPosition;
             float halfHeight = Height * 0.5f;
             float halfWidth = Width * 0.5f;
-            float minx = snapPosition.x - halfWidth;
-            float miny = snapPosition.y - halfHeight;
-            float maxx = snapPosition.x + halfWidth;
-            float maxy = snapPosition.y + halfHeight;
+            float minx = piecePosition.x - halfWidth;
+            float miny = piecePosition.y - halfHeight;
+            float maxx = piecePosition.x + halfWidth;
+            float maxy = piecePosition.y + halfHeight;
             return minx < position.x && miny < position.y && position.x <= maxx && position.y <= maxy;
         }
 
@@ -123,8 +123,8 @@ namespace Assets.Scripts.Pages.MakeWords
             {
                 onComplete(this);
             });
-            var identical = BoxCollider.gameObject.AddComponent<UIButtonSimple>();
-            identical.Click += (o, args) =>
+            var button = BoxCollider.gameObject.AddComponent<UIButtonSimple>();
+            button.Click += (o, args) =>
             {
                 Application.AppMediaPlayer.StopAllSounds();
                 Application.AppMediaPlayer.SoundLetter(Letter);

@@ -106,10 +106,10 @@ namespace Assets.Scripts.Pages.WackMole
             }
             _upDownAnimation = gameObject.AddComponent<Storyboard>();
             float x = transform.localPosition.x;
-            float position = transform.localPosition.y;
+            float startY = transform.localPosition.y;
             var yc = new DoubleAnimation
             {
-                From = position,
+                From = startY,
                 To = targetY,
                 Duration = TimeSpan.FromMilliseconds(500)
             };
